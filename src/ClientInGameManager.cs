@@ -1,0 +1,315 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Networking;
+using SimpleJSON;
+
+public class ClientInGameManager : MonoBehaviour 
+{
+	public InputField nameCreationIF;
+	public InputField firstNameCreationIF;
+	public InputField mailCreationIF;
+	public InputField passCreationIF;
+
+	public InputField mailLogInIF;
+	public InputField passLogInIF;
+
+	public Toggle newsletterAgreeCreationT;
+	public Toggle autoLoginT;
+
+	protected bool wantToCheckClientExist = false;
+	protected bool wantToCheckClientLogin = false;
+	protected bool wantToCreateClient = false;
+
+	protected bool clientCreateTraite = true;
+	protected bool clientExistTraite = true;
+	protected bool clientLoginTraite = true;
+	protected bool clientAlreadyExist = true;
+
+	public Text connectionText;
+	
+	// Use this for initialization
+	void Start () 
+	{		
+		wantToCreateClient = false;
+		wantToCheckClientExist = false;
+		wantToCheckClientLogin = false;
+
+		clientLoginTraite = true;
+		clientCreateTraite = true;
+		clientExistTraite = true;
+		clientAlreadyExist = true;
+	}
+
+	void FixedUpdate()
+	{
+		if (wantToCreateClient &&  !clientCreateTraite)
+		{
+			Debug.Log("User created");
+			clientCreateTraite = true;
+		}
+	}
+
+	public void wantToLogIn()
+	{
+		if (Application.internetReachability == NetworkReachability.NotReachable ) 
+		{
+			GetComponent<MainMenuControl>().afficherInGameInfo ("No web connexion!");
+			return;
+		}  
+		
+		StartCoroutine(logIn(mailLogInIF.text, passLogInIF.text, autoLoginT.isOn));
+	}
+	public void wantToLogIn(string mailt, string passt)
+	{
+		if (Application.internetReachability == NetworkReachability.NotReachable ) 
+		{
+			GetComponent<MainMenuControl>().afficherInGameInfo ("No web connexion!");
+			return;
+		}     
+		
+		StartCoroutine(logIn(mailt, passt, (PlayerPrefs.GetInt("WindowsAutoLogin", 0) == 1 ? true : false)));
+	}
+
+	public void majPreferencesWithJson (JSONNode monNode)
+	{
+		Preferences.Instance.tordalorClientId = (int)monNode["id"];
+		Preferences.Instance.bullUnlocked = (bool)monNode["jason"];
+		Preferences.Instance.licencePurchased = (bool)monNode["full_licence"];
+		Preferences.Instance.proVersion = (bool)monNode["pro_version"];
+		
+		// On check la durée d'abonnement multiplayer
+		long multiValidity = (int)monNode["multiplayer_validity_pass"];
+		multiValidity = (multiValidity - ((System.DateTime.Now.Ticks-(621355968000000000L))/10000000))/ 86400;
+		if (multiValidity > 0)
+		{		
+			Debug.Log("Multiplayer licence ok "+multiValidity);
+			Preferences.Instance.abonnementMultiplayerEnCours = true;
+		}
+		else
+		{
+			Debug.Log("Multiplayer licence not ok "+multiValidity);
+			Preferences.Instance.abonnementMultiplayerEnCours = false;
+		}
+		// On check la durée d'abonnement pro version
+		long proValidity = (int)monNode["p_r_o_version_subscription_validity"];
+		proValidity = (proValidity - ((System.DateTime.Now.Ticks-(621355968000000000L))/10000000))/ 86400;
+		if (proValidity > 0)
+		{		
+			Debug.Log("PRO licence ok "+proValidity);
+			Preferences.Instance.proVersion= true;
+		}
+		else
+		{
+			Debug.Log("PRO licence not ok "+proValidity);
+			Preferences.Instance.proVersion= false;
+		}
+	}
+	
+	public IEnumerator logIn(string mailt, string passt, bool autolog)
+	{
+		this.wantToCheckClientExist = true;
+		this.clientAlreadyExist= true;
+		
+		
+		
+		UnityWebRequest www =  UnityWebRequest.Get("http://clientservice.example/api/clients?mail=" + UnityWebRequest.EscapeURL(mailt) + "&pass="+UnityWebRequest.EscapeURL(passt));	
+		
+		string passw = passLogInIF.text; 
+		passLogInIF.text = "";
+
+		www.SetRequestHeader("Content-Type","application/json");     
+	
+		yield return www.SendWebRequest();
+		// Traitement de la réponse
+		
+		JSONNode monNode = JSON.Parse(www.downloadHandler.text);
+		if (www.isNetworkError) 
+		{	
+			this.clientAlreadyExist= false;	
+			GetComponent<MenuControl>().afficheInfo("Error during Log In");
+			if ((string)monNode["message"] != null)
+			{
+				GetComponent<MenuControl>().afficheInfo(((JSONNode)monNode["message"]).Value);
+			}
+			
+		}
+		else 
+		{
+			if ((string)monNode["message"] != null)
+			{
+				this.clientAlreadyExist= false;	
+				GetComponent<MenuControl>().afficheInfo((string)monNode["message"]);
+			}
+			else
+			{
+				
+				// On récupère le formulaire correspondant le json.
+				majPreferencesWithJson(monNode);
+				
+				PlayerPrefs.SetString("WindowsMail", mailt);
+				PlayerPrefs.SetString("WindowsPass", passt);
+				
+				Preferences.Instance.windowsClientLoggedIn = true;
+				Preferences.Instance.tordalorClientToken = www.GetResponseHeader("Authorization");
+				
+				GetComponent<MenuControl>().hideClientLogInPanel();
+				
+				if ((string)monNode["company"] != null && !((string)monNode["company"]).Equals(""))
+				{
+					connectionText.text = "Connected with " + (string)monNode["company"] + " client account";	
+					Preferences.Instance.tordalorClientName = (string)monNode["company"];		
+					if (PlayerPrefs.GetInt("WindowsAutoLogin", 0) == 1)
+					{
+						GetComponent<MenuControl>().afficheInfo("Connected with " + (string)monNode["company"] + " client account", 2.0f);				
+					}
+					Preferences.Instance.tordalorClientCompany = (string)monNode["company"];
+				}
+				else
+				{
+					connectionText.text = "Connected with " + (string)monNode["firstname"]+ " " +(string)monNode["name"] + " client account";	
+					Preferences.Instance.tordalorClientName = ((string)monNode["firstname"] + " " +(string)monNode["name"]);		
+					if (PlayerPrefs.GetInt("WindowsAutoLogin", 0) == 1)
+					{
+						GetComponent<MenuControl>().afficheInfo("Connected with " + (string)monNode["firstname"]+ " " +(string)monNode["name"] + " client account",2.0f);				
+					}
+				}
+				
+				PlayerPrefs.SetInt("WindowsAutoLogin", (autolog == true ? 1 : 0));
+				
+				
+				if (PlayerPrefs.GetInt("askForPlayerSelection", 0) == 1 || PlayerPrefs.GetInt("numberOfPlayers", 0) == 0 || Preferences.Instance.proVersion )
+				{
+					GetComponent<NavigationMenuPrincipal>().invitationAuLoginUser();
+				}
+				else
+				{
+					GetComponent<NavigationMenuPrincipal>().invitationAuLoginUser();
+				}
+			}
+		}	
+	}
+	
+	public void wantToCreateClients()
+	{
+		if (Application.internetReachability == NetworkReachability.NotReachable ) 
+		{
+			GetComponent<MenuControl>().afficheInfo("No web connexion!");
+			return;
+		}
+		
+		if (firstNameCreationIF.text.Length <= 2)
+		{
+			GetComponent<MenuControl>().afficheInfo("You need to specify firstname!");
+			return;
+		}
+		if (nameCreationIF.text.Length <= 2)
+		{
+			GetComponent<MenuControl>().afficheInfo("You need to specify name!");
+			return;
+		}
+		
+		StartCoroutine(createClient());
+	}
+	
+	
+	// procédure permettant d'envoyer les valuers à rentrer dans la table de la BDD
+	
+	public IEnumerator createClient()
+	{		
+		this.wantToCreateClient = true; //on refuse un second envoi
+		this.clientCreateTraite = true; // on traite pour ne pas repasser la boucle dans FixUpdate
+		
+		// On prépare le JSON		
+		JSONClient monNode = new JSONClient();
+		monNode.mail = this.mailCreationIF.text;
+		monNode.firstname = this.firstNameCreationIF.text;
+		monNode.name = this.nameCreationIF.text;
+		monNode.pass = this.passCreationIF.text;
+		if (newsletterAgreeCreationT != null && newsletterAgreeCreationT.IsActive())
+		{
+			monNode.news_letter_agree = newsletterAgreeCreationT.isOn;
+		}
+		else
+		{
+			monNode.news_letter_agree = false;
+		}
+		monNode.country = "";
+		monNode.current_online_players = 0;
+		monNode.nb_user_created = 0;
+		monNode.full_licence = false;
+		monNode.max_online_players = 1;
+		monNode.nb_max_user_created = 4;
+		
+		string postData = JsonUtility.ToJson(monNode);
+		byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(postData);
+
+		// On génère notre requète post avec cette json
+		
+		UnityWebRequest www =  UnityWebRequest.Put("http://clientservice.example/api/clients", postBytes);	
+		www.method = "POST";
+	
+		www.SetRequestHeader("Content-Type","application/json");     
+		
+		yield return www.SendWebRequest();
+		// Traitement de la réponse
+		
+		JSONNode monNodeJ = JSON.Parse(www.downloadHandler.text);
+		if (www.isNetworkError) 
+		{	
+			GetComponent<MenuControl>().afficheInfo(www.error);
+			passCreationIF.text = "";
+		}
+		else
+		{
+			if ((string)monNodeJ["message"] != null)
+			{
+				GetComponent<MenuControl>().afficheInfo((string)monNodeJ["message"]);
+				passCreationIF.text = "";
+			}
+			else
+			{
+				GetComponent<MenuControl>().afficheInfo((string)monNodeJ["mail"] +" account successfully created");
+				mailLogInIF.text = (string)monNodeJ["mail"];
+				passLogInIF.text = passCreationIF.text;
+				
+				GetComponent<MenuControl>().hideClientCreatePanel();
+				passCreationIF.text = "";
+			}
+		}
+		
+		clientCreateTraite = false;
+	}
+	
+	public IEnumerator createClientInDatabase()
+	{
+		yield return new WaitForSeconds(1);
+	}
+	
+}
+
+[System.Serializable] // Obligatoire pour la sérialisation JSON
+public class JSONClient
+{
+	public int id;
+	public string mail;	
+	public string firstname;
+	public string name;
+	public string pass;	
+	public string country;	
+	public bool full_licence;
+	public bool pro_version;
+	public bool jason;
+	public long multiplayer_validity_pass;
+	public int max_online_players;
+	public int current_online_players;
+	public int nb_max_user_created;
+	public int nb_user_created;
+	public bool news_letter_agree;
+	public string token;	
+	public string company;
+	public string street;
+	public int zip_code;
+	public string tva_number;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PlayerInfoDisplay : MonoBehaviour {
+
+    public Transform joueur;
+
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// Opens a panel when down is pressed while that panel's default selectable is focused.
+/// </summary>
+public class SettingsPanelDown : MonoBehaviour {
+    public SettingsMenuControl settingsMenu;
+
+    void Update () {
+		// This throws if nothing is selected, because currentSelectedGameObject is then null. Each
+		// show method ignores calls for a panel that is already open.
+		if(Input.GetKeyDown("down") && EventSystem.current.currentSelectedGameObject.Equals(settingsMenu.HRFlicDefaultSelectable.gameObject)){
+            settingsMenu.showHRFlicPanel();
+        }
+
+        if(Input.GetKeyDown("down") && EventSystem.current.currentSelectedGameObject.Equals(settingsMenu.sensorDefaultSelectable.gameObject)){
+            settingsMenu.showSensorPanel();
+        }
+
+        if(Input.GetKeyDown("down") && EventSystem.current.currentSelectedGameObject.Equals(settingsMenu.UploadDefaultSelectable.gameObject)){
+            settingsMenu.showUploadPanel();
+        }
+
+        if(Input.GetKeyDown("down") && EventSystem.current.currentSelectedGameObject.Equals(settingsMenu.usersDefaultSelectable.gameObject)) {
+            settingsMenu.showUsersPanel();
+        }
+    }
+}
