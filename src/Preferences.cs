@@ -7,6 +7,9 @@ public class Preferences
 
     private static Preferences _instance;
 
+    // Bluetooth sensor types that only StrideConnexionColor names, numbered after the stride types 0-11.
+    public enum typeStrideConnect { zwiftBluetooth = 12, stravaBluetooth = 13, fitshowBluetooth = 14 }
+
     public int niveauChoisi;
     public int joueurChoisi;
 
