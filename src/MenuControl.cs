@@ -468,7 +468,7 @@ private static int notifyVariable = Animator.StringToHash("Notify");
 		}
 	}
 	public void showShareMailPanel() {
-		if (!isShowingSelectionPanel) {
+		if (!isShowingShareMailPanel) {
 			ToggleShareMailPanel();
 			StartCoroutine(selectSelectable(shareMailDefaultButton));
 			isShowingShareMailPanel = true;
@@ -1426,12 +1426,14 @@ private static int notifyVariable = Animator.StringToHash("Notify");
         if (!isShowingGarminWatchPanel) {
             ToggleGarminWatchPanel();
             StartCoroutine(selectSelectable(garminWatchDefaultButton));
+            isShowingGarminWatchPanel = true;
         }
     }
     public void hideGarminWatchPanel() {
         if (isShowingGarminWatchPanel) {
             ToggleGarminWatchPanel();
             StartCoroutine(selectSelectable(mainMenuSelectedButton));
+            isShowingGarminWatchPanel = false;
         }
     }
     public void ToggleGarminWatchPanel() {

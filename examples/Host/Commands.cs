@@ -1,6 +1,7 @@
 // The player's actions, one a line: what the scene's buttons, fields, keys and the sensor deliver to
 // the game (see README). Used by the host's Program and by the tests.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -32,9 +33,44 @@ namespace Host
                     break;
                 case "sensor": SensorCommand(rest); break;
                 case "wait": Engine.RunFor(float.Parse(rest, CultureInfo.InvariantCulture)); break;
-                case "show": Show(rest); break;
-                default: Console.WriteLine("? unknown command. " + Usage); break;
+                case "show": Show(rest); return;
+                default: Console.WriteLine("? unknown command. " + Usage); return;
             }
+            PrintChanges(words[0] != "wait" && words[0] != "sensor");
+        }
+
+        static Dictionary<Component, string> s_Screen;
+
+        static Commands() { Engine.AddResetHook(() => s_Screen = null); }
+
+        /// <summary>
+        /// What changed on screen since the last command: the panels shown or hidden and the sprites (all of them
+        /// after a start), and after a handler, a setting or a key, the texts and fields.
+        /// </summary>
+        static void PrintChanges(bool texts)
+        {
+            Dictionary<Component, string> now = Screen();
+            foreach (KeyValuePair<Component, string> kv in now)
+            {
+                string was;
+                if ((kv.Key is Text || kv.Key is InputField) && (!texts || s_Screen == null)) continue;
+                if (s_Screen != null && s_Screen.TryGetValue(kv.Key, out was) ? was != kv.Value : kv.Value.Length > 0 && kv.Value != "hidden")
+                    Console.WriteLine("  " + kv.Key.gameObject.name + ": " + kv.Value);
+            }
+            s_Screen = now;
+        }
+
+        static Dictionary<Component, string> Screen()
+        {
+            Dictionary<Component, string> d = new Dictionary<Component, string>();
+            foreach (GameObject g in Engine.AllObjects())
+            {
+                foreach (Text t in g.GetComponents<Text>()) d[t] = t.text;
+                foreach (InputField f in g.GetComponents<InputField>()) d[f] = f.text;
+                foreach (Image i in g.GetComponents<Image>()) d[i] = i.sprite != null ? i.sprite.name : "";
+                foreach (Animator a in g.GetComponents<Animator>()) d[a] = a.GetBool("Visible") ? "shown" : "hidden";
+            }
+            return d;
         }
 
         /// <summary>A scene object by name: the active one first, else an inactive one (a button's listener holds it directly).</summary>
@@ -139,7 +175,7 @@ namespace Host
                 v.Length > 2 ? int.Parse(v[2]) : Android.Sensor.Cadence);
         }
 
-        /// <summary>The texts under an object (inactive ones marked), and what OnGUI drew in the last frame.</summary>
+        /// <summary>The texts, fields and sprites under an object (inactive ones marked), its panels shown, and what OnGUI drew in the last frame.</summary>
         static void Show(string name)
         {
             if (name == "gui")
@@ -154,6 +190,10 @@ namespace Host
                 if (!string.IsNullOrEmpty(t.text)) Console.WriteLine("  " + Path(t.transform, go.transform) + (t.gameObject.activeInHierarchy ? "" : " (inactive)") + ": " + t.text);
             foreach (InputField f in go.GetComponentsInChildren<InputField>(true))
                 Console.WriteLine("  " + Path(f.transform, go.transform) + " [field]: " + f.text);
+            foreach (Image i in go.GetComponentsInChildren<Image>(true))
+                if (i.sprite != null) Console.WriteLine("  " + Path(i.transform, go.transform) + " [image]: " + i.sprite.name);
+            string shown = string.Join(", ", go.GetComponentsInChildren<Animator>(true).Where(a => a.GetBool("Visible")).Select(a => a.gameObject.name));
+            if (shown.Length > 0) Console.WriteLine("  panels shown: " + shown);
         }
 
         static string Path(Transform t, Transform root)

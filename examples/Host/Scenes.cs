@@ -1,5 +1,5 @@
-// What the scene files hold: one builder a scene, registered by name. The menu and the level scenes
-// come with the issues that bring their scripts in.
+// What the scene files hold: one builder a scene, registered by name: the main menu (MenuScene.cs)
+// and the levels (LevelScene.cs).
 using UnityEngine;
 
 namespace Host
@@ -10,6 +10,8 @@ namespace Host
 
         public static void RegisterAll()
         {
+            Engine.RegisterScene(Menu, MenuScene.Build);
+
         }
     }
 }

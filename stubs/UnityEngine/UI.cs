@@ -63,6 +63,7 @@ namespace UnityEngine.EventSystems
     {
         static EventSystem s_Current;
         GameObject m_Selected;
+        internal int m_SelectedFrame;
 
         static EventSystem() { Engine.AddResetHook(() => s_Current = null); }
 
@@ -85,6 +86,7 @@ namespace UnityEngine.EventSystems
                 if (m_Selected != null)
                     foreach (IDeselectHandler h in m_Selected.GetComponents<IDeselectHandler>()) h.OnDeselect(data);
                 m_Selected = selected;
+                m_SelectedFrame = Engine.s_FrameCount;
                 data.selectedObject = selected;
                 if (selected != null)
                     foreach (ISelectHandler h in selected.GetComponents<ISelectHandler>()) h.OnSelect(data);
@@ -331,7 +333,8 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool isFocused { get { return EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject; } }
+        /// <summary>Selected in an earlier frame: as in Unity, a field selected this frame takes the keyboard from the next one.</summary>
+        public bool isFocused { get { EventSystem es = EventSystem.current; return es != null && es.currentSelectedGameObject == gameObject && es.m_SelectedFrame < Engine.s_FrameCount; } }
         public void ActivateInputField() { Select(); }
         public void DeactivateInputField() { }
     }

@@ -1,0 +1,170 @@
+// The "MenuPrincipal" scene: what its scene file holds for the scripts. "Interface" carries the menu's
+// scripts and, under it, the panels (each with the Animator whose "Visible" bool the menu flips), the
+// avatar, level and distance buttons and the named objects that the scripts find; "Settings" carries
+// the settings scripts, "SensorManager" the sensor bridge. The default buttons that Enter presses hold
+// their persistent listeners; the rest of the inspector is left to Engine.FillInspector's blanks.
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        static class MenuScene
+        {
+            internal static void Build()
+            {
+                new GameObject("EventSystem").AddComponent<EventSystem>();
+                GameObject ui = new GameObject("Interface");
+                Transform root = ui.transform;
+                MenuControl menu = ui.AddComponent<MenuControl>();
+                NavigationMenuPrincipal nav = ui.AddComponent<NavigationMenuPrincipal>();
+                ui.AddComponent<NiveauGoogle>();
+                PlayerManager players = ui.AddComponent<PlayerManager>();
+                ui.AddComponent<ClientManager>();
+                ui.AddComponent<PUNMenu>();
+                ui.AddComponent<MainMenuInput>();
+                MainMenuGamePadController pad = ui.AddComponent<MainMenuGamePadController>();
+
+                new GameObject("SensorManager") { tag = "Sensor" }.AddComponent<SensorManager>();
+
+                // The panels: every GameObject field of MenuControl named *Panel/*Pannel, "Settings" among them.
+                foreach (FieldInfo f in typeof(MenuControl).GetFields().Where(f => f.FieldType == typeof(GameObject) && f.Name.ToLowerInvariant().Contains("pan")))
+                    f.SetValue(menu, Panel(f.Name == "settingsPanel" ? "Settings" : f.Name, root));
+                Make<Text>("InfoText", menu.infoPanel.transform);
+                menu.infoPanel.AddComponent<AfficheurPanel>();
+                new GameObject("connectingToGoogle").transform.SetParent(menu.googleLoadingPanel.transform, false);
+                Make<Text>("timePlayed", root);
+                Make<Text>("dstParcourue", root);
+                menu.googleButton = Make<Text>("Google Sign In", root).gameObject;
+                menu.userLed = Make<Image>("UserLed", root).gameObject;
+                menu.clientLed = Make<Image>("ClientLed", root).gameObject;
+                menu.redLed = new Sprite { name = "redLed" };
+                menu.greenLed = new Sprite { name = "greenLed" };
+                menu.running = new Sprite { name = "running" };
+                menu.cycling = new Sprite { name = "cycling" };
+                menu.sensorCheckNextButton = Make<Image>("SensorCheckNext", root).gameObject;
+                menu.sensorCheckNextButton.AddComponent<Button>();
+                menu.trainerResistanceSlider = Slider100("TrainerResistance", menu.trainerLevelPanel.transform, menu, "sliderTrainerResistanceOnValueChanged");
+                menu.trainerMaxResistanceSlider = Slider100("TrainerMaxResistance", menu.trainerLevelPanel.transform, menu, "sliderMaxTrainerResistanceOnValueChanged");
+
+                // The selection panel: avatars, levels (found by name), distances, padlocks and grey masks.
+                Transform sel = menu.selectionPanel.transform;
+                nav.spriteLocked = new Sprite { name = "locked" };
+                nav.spriteUnlocked = new Sprite { name = "unlocked" };
+                foreach (FieldInfo f in typeof(NavigationMenuPrincipal).GetFields().Where(f => f.FieldType == typeof(Image)))
+                    f.SetValue(nav, Make<Image>(f.Name, sel));
+                nav.playerButtons = Many<Image>("Avatar", 14, sel).Select(i => i.gameObject).ToArray();
+                nav.masquesGrisPlayer = Many<Image>("AvatarMask", 14, sel);
+                nav.imageCadenasNiveau = Many<Image>("Padlock", 8, sel);
+                nav.masquesGrisDistances = Many<Image>("DistanceMask", 8, sel);
+                nav.texteNiveau = Many<Text>("DistanceLabel", 8, sel);
+                foreach (string level in new[] { "Track", "Steeple", "Trail", "Castle", "Space" }) Make<Image>(level, sel);
+                foreach (FieldInfo f in typeof(NavigationMenuPrincipal).GetFields().Where(f => f.FieldType == typeof(GameObject) && f.Name.StartsWith("d")))
+                    f.SetValue(nav, Make<Image>(f.Name, sel).gameObject);
+                nav.txtSelection = Make<Text>("TxtSelection", sel).gameObject;
+
+                // The buttons that the menu selects and that Enter then presses, with their listeners.
+                Button play = Wire("mainMenuSelectedButton", menu, root, (menu, "TogglePlaySoloPanel"));
+                pad.firstButton = play;
+                Wire("privacyPolicyDefaultButton", menu, menu.policyPanel.transform, (menu, "AcceptPolicy"));
+                Wire("strideTypePanelDefaultButton", menu, menu.strideTypePanel.transform, (menu, "continueWithANT"));
+                Wire("playerSelectionSelectedButton", menu, sel, (nav, "onPlayGame"));
+                Wire("needLocationPermissionDefaultButton", menu, menu.locationPermissionPanel.transform, (nav, "askForLocationPermission"), (menu, "hideLocationPermissionPanel"));
+                Wire("withoutSensorAskDefaultButton", menu, menu.withoutSensorAskPanel.transform, (nav, "playWithSensor"));
+                Wire("quitterDefaultButton", menu, menu.quitterPanel.transform, (nav, "onQuitApp"));
+                Wire("rateDefaultButton", menu, menu.ratePanel.transform, (menu, "rateAppClick"));
+                Wire("trainerLevelDefaultButton", menu, menu.trainerLevelPanel.transform, (menu, "saveTrainerResistance"));
+
+                // The player log-in fields: Escape on a field moves to its button below, Enter logs in.
+                Button logIn = Make<Button>("LogIn", menu.proLogInPanel.transform);
+                players.pseudoLogInIF = Make<InputField>("Pseudo", menu.proLogInPanel.transform);
+                players.passLogInIF = Make<InputField>("Password", menu.proLogInPanel.transform);
+                SelectCustomButton pseudoNav = players.pseudoLogInIF.gameObject.AddComponent<SelectCustomButton>();
+                SelectCustomButton passNav = players.passLogInIF.gameObject.AddComponent<SelectCustomButton>();
+                pseudoNav.bottomButton = passNav.bottomButton = passNav.rightButton = logIn;
+                pseudoNav.rightButton = players.passLogInIF;
+                passNav.leftButton = players.pseudoLogInIF;
+                menu.userLoginDefaultButtonAndroid = players.pseudoLogInIF;
+
+                // The training selector: a panel a distance, one workout an intensity and distance.
+                TrainingSelectorMenuControl trainings = menu.trainingSelectorPanel.AddComponent<TrainingSelectorMenuControl>();
+                Transform tsp = menu.trainingSelectorPanel.transform;
+                foreach (FieldInfo f in typeof(TrainingSelectorMenuControl).GetFields())
+                {
+                    if (f.FieldType == typeof(GameObject)) f.SetValue(trainings, Panel(f.Name, tsp));
+                    if (f.FieldType != typeof(TrainingSelector[])) continue;
+                    TrainingSelector t = Make<Image>(f.Name, tsp).gameObject.AddComponent<TrainingSelector>();
+                    t.intensityLevel = f.Name[1] - '0';
+                    t.linkedTraining = t.intensityLevel;
+                    t.titleTraining = "Intensity " + t.intensityLevel;
+                    t.menuControlSelector = trainings;
+                    f.SetValue(trainings, new[] { t });
+                }
+                trainings.commentaireBas = Many<Text>("TrainingSelected", 6, tsp);
+                trainings.commentaireTraining = Many<Text>("TrainingComment", 6, tsp);
+                Button trainingPlay = Wire("trainingSelectorDefaultButton", menu, tsp, (trainings, "saveLastIntesity"), (nav, "launchGame"));
+                trainings.playButton = trainingPlay.gameObject.AddComponent<SelectCustomButton>();
+                trainings.backButton = Make<Button>("TrainingBack", tsp).gameObject.AddComponent<SelectCustomButton>();
+
+                // "Settings": the settings scripts and their four pages, whose tabs open them when focused.
+                GameObject settings = menu.settingsPanel;
+                SettingsScript settingsScript = settings.AddComponent<SettingsScript>();
+                SettingsMenuControl settingsMenu = settings.AddComponent<SettingsMenuControl>();
+                settings.AddComponent<SettingsPanelDown>().settingsMenu = settingsMenu;
+                settingsScript.menuC = menu;
+                settingsScript.running = menu.runningMenuSettings = Make<Toggle>("Running", settings.transform);
+                settingsScript.cycling = menu.cyclingMenuSettings = Make<Toggle>("Cycling", settings.transform);
+                settingsScript.strideTypeDropDown = settingsMenu.sensorTypeDropDown = Make<Dropdown>("SensorType", settings.transform);
+                settingsMenu.sensorPanel = Panel("SensorPage", settings.transform);
+                settingsMenu.hrflicPanel = Panel("HRFlicPage", settings.transform);
+                settingsMenu.uploadPanel = Panel("UploadPage", settings.transform);
+                settingsMenu.usersPanel = Panel("UsersPage", settings.transform);
+                string[] tabs = { "SensorTab", "HRFlicTab", "UploadTab", "UsersTab" };
+                for (int i = 0; i < tabs.Length; i++)
+                {
+                    SettingsMenuMove move = Make<Button>(tabs[i], settings.transform).gameObject.AddComponent<SettingsMenuMove>();
+                    move.type1 = i + 1;
+                    move.settingsMenu = settingsMenu;
+                }
+            }
+
+            static T Make<T>(string name, Transform parent) where T : Component
+            {
+                GameObject go = new GameObject(name);
+                go.transform.SetParent(parent, false);
+                return go.AddComponent<T>();
+            }
+
+            static T[] Many<T>(string name, int n, Transform parent) where T : Component
+            {
+                return Enumerable.Range(0, n).Select(i => Make<T>(name + i, parent)).ToArray();
+            }
+
+            static GameObject Panel(string name, Transform parent)
+            {
+                return Make<Animator>(name, parent).gameObject;
+            }
+
+            static Slider Slider100(string name, Transform parent, Component c, string method)
+            {
+                Slider s = Make<Slider>(name, parent);
+                s.maxValue = 100;
+                s.onValueChanged.AddListener(v => Engine.Call(c, method, new object[0]));
+                return s;
+            }
+
+            /// <summary>A MenuControl default button (the field's name), with the persistent listeners of its onClick.</summary>
+            static Button Wire(string field, MenuControl menu, Transform parent, params (Component c, string method)[] listeners)
+            {
+                Button b = Make<Button>(field, parent);
+                typeof(MenuControl).GetField(field).SetValue(menu, b);
+                foreach ((Component c, string method) in listeners) b.onClick.AddListener(() => Engine.Call(c, method, new object[0]));
+                return b;
+            }
+        }
+    }
+}
