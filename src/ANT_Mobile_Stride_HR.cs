@@ -467,13 +467,9 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
                 // m/s.
                 if (strideType == 3) valeurSpeed = valeurSpeed / 3.6f;
             }
-            // Trainer types report no distance, so distance is built from speed times frame time.
-            // The others take the plugin's total.
-            if (strideType == 5 || strideType == 6 || strideType == 8)
-            {
-                valeurdst += valeurSpeed * Time.deltaTime;
-            }
-            else
+            // Trainer types report no distance, so theirs is built from speed times frame time at
+            // the end of FixedUpdate. The others take the plugin's total.
+            if (strideType != 5 && strideType != 6 && strideType != 8)
             {
                 valeurdst = jcReceveur.GetStatic<int>("distance");
             }
@@ -555,11 +551,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
             valeurSpeed = sensor.valeurSpeed;
             valeurkcal = sensor.valeurkcal;
             strideType = sensor.strideType;
-            if (strideType == 5 || strideType == 6 || strideType == 8)
-            {
-                valeurdst += valeurSpeed * Time.deltaTime;
-            }
-            else
+            if (strideType != 5 && strideType != 6 && strideType != 8)
             {
                 valeurdst = sensor.valeurdst;
             }

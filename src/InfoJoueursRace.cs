@@ -375,9 +375,8 @@ public class InfoJoueursRace : MonoBehaviour
                             _mainMenuControl.afficherInGameInfo("Run to activate\nfoot pod");
                         }
                         // strideType 5, 6 and 8 get the trainer or power sensor hint; every other
-                        // value, including 0, then falls to the else branch, which replaces the
-                        // foot pod text with the generic sensor text.
-                        if (PlayerPrefs.GetInt("strideType", 0) == 5 || PlayerPrefs.GetInt("strideType", 0) == 6 || PlayerPrefs.GetInt("strideType", 0) == 8)
+                        // value but 0 gets the generic sensor text.
+                        else if (PlayerPrefs.GetInt("strideType", 0) == 5 || PlayerPrefs.GetInt("strideType", 0) == 6 || PlayerPrefs.GetInt("strideType", 0) == 8)
                         {
                             _mainMenuControl.afficherInGameInfo("Start workout to activate\ntrainer or power sensor");
                         }

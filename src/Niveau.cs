@@ -96,6 +96,8 @@ public class Niveau : MonoBehaviour {
             TableauJoueur[i].sensDirect = true;
             TableauJoueur[i].nbContactHaie = 0;
             TableauJoueur[i].distanceParcourue = 0;
+            TableauJoueur[i].ftempsFinal = TableauJoueur[i].tempsCourse = TableauJoueur[i].classementFinal = 0;
+            tempsFinaux[i] = classementFinal[i] = 0;
             finJoueur[i] = false;
             // The path index is reset before the direction check, so a racer that was running
             // backwards is turned round starting from the first waypoint.

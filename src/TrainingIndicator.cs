@@ -172,7 +172,7 @@ public class TrainingIndicator : MonoBehaviour
 
         // When training mode is off, the object is deactivated, but the rest of Start still runs
         // for this call.
-        if (PlayerPrefs.GetInt("isTrainingModeOn", 0) == 0)
+        if (PlayerPrefs.GetInt("isTrainingModeOn", 1) == 0)
         {
             gameObject.SetActive(false);
         }
@@ -241,7 +241,7 @@ public class TrainingIndicator : MonoBehaviour
                 return 1.00f;
             case "21097":
                 return 0.94f;
-            case " 42195":
+            case "42195":
                 return 0.81f;
         }
 

@@ -11,7 +11,7 @@ namespace Host
         public static void RegisterAll()
         {
             Engine.RegisterScene(Menu, MenuScene.Build);
-
+            RegisterLevels();
         }
     }
 }
