@@ -194,7 +194,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
                 btlePowerAdress = "";
             }
             btleFTMSBike = PlayerPrefs.GetString("btleFTMSBikeAdress", "");
-            btleFTMSTreadmill = PlayerPrefs.GetString("btleFTMSTreadmill", "");
+            btleFTMSTreadmill = PlayerPrefs.GetString("btleFTMSTreadmillAdress", "");
             if (Preferences.Instance.windowsClientLoggedIn)
                 numIDFEC = PlayerPrefs.GetInt("ANTFECId" + Preferences.Instance.tordalorClientId, 0);
             else
@@ -264,7 +264,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
                         jcReceveur.CallStatic("createInstance", new object[] { numIdHR.ToString(), numIdStride.ToString() });
                         receveur = jcReceveur.GetStatic<AndroidJavaObject>("instance");
                         receveur.Call("setContext", new object[] { playerActivityContext });
-                        receveur.Call("setStrideId", new object[] { PlayerPrefs.GetInt("ANTPowerId", 0) });
+                        receveur.Call("setStrideId", new object[] { ANTPowerId });
                         receveur.Call("setHRId", new object[] { PlayerPrefs.GetInt("HRId", 0) });
                         jcReceveur.CallStatic("setType", 5);
                         receveur.Call("demarrerStride");
@@ -316,7 +316,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
                         jcReceveur.CallStatic("createInstance", new object[] { numIdHR.ToString(), numIdStride.ToString() });
                         receveur = jcReceveur.GetStatic<AndroidJavaObject>("instance");
                         receveur.Call("setContext", new object[] { playerActivityContext });
-                        receveur.Call("setStrideId", new object[] { PlayerPrefs.GetInt("ANTFECId", 0) });
+                        receveur.Call("setStrideId", new object[] { numIDFEC });
                         receveur.Call("setHRId", new object[] { PlayerPrefs.GetInt("HRId", 0) });
                         jcReceveur.CallStatic("setType", 8);
                         jcReceveur.CallStatic("setTrainerValue", PlayerPrefs.GetFloat("defaultResistanceTrainer", 50));

@@ -47,6 +47,12 @@ public class ClientManager : MonoBehaviour
 		clientCreateTraite = true;
 		clientExistTraite = true;
 		clientAlreadyExist = true;
+
+		// connexion automatique du client enregistré (WindowsAutoLogin), une fois par session
+		if (PlayerPrefs.GetInt("WindowsAutoLogin", 0) == 1 && !Preferences.Instance.windowsClientLoggedIn)
+		{
+			wantToLogIn(PlayerPrefs.GetString("WindowsMail", ""), PlayerPrefs.GetString("WindowsPass", ""));
+		}
 	}
 
 	void FixedUpdate()

@@ -101,7 +101,7 @@ public class FlicSearch : MonoBehaviour
         string buttonIdLocal;
         try
         {
-            buttonIdLocal = PlayerPrefs.GetString("buttonId");
+            buttonIdLocal = PlayerPrefs.GetString("flicButtonId");
         }
         catch
         {

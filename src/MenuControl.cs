@@ -1263,7 +1263,7 @@ private static int notifyVariable = Animator.StringToHash("Notify");
                 sensorCheckType.text = "BLE Speed Sensor";
                 break;
             case 5:
-                sensorCheckId.text = PlayerPrefs.GetInt("ANTPowerId", 0).ToString();
+                sensorCheckId.text = PlayerPrefs.GetInt("ANTPowerId" + (Preferences.Instance.windowsClientLoggedIn ? Preferences.Instance.tordalorClientId.ToString() : ""), 0).ToString();
                 sensorCheckType.text = "ANT+ Power";
                 break;
             case 6:
@@ -1275,7 +1275,7 @@ private static int notifyVariable = Animator.StringToHash("Notify");
                 sensorCheckType.text = "All Bluetooth devices";
                 break;
             case 8:
-                sensorCheckId.text = PlayerPrefs.GetInt("ANTFECId", 0).ToString();
+                sensorCheckId.text = PlayerPrefs.GetInt("ANTFECId" + (Preferences.Instance.windowsClientLoggedIn ? Preferences.Instance.tordalorClientId.ToString() : ""), 0).ToString();
                 sensorCheckType.text = "ANT+ FEC Trainer";
                 break;
         }

@@ -144,6 +144,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 		majCouleursDistance();
 		majCouleursLevel();
 		majDistancesNiveau ();
+		StartCoroutine (CheckVersion ());
 	
 		actionDemarrageRealisee = false;
 	}
@@ -258,6 +259,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 					AN_Logger.Log("Connect result.IsSucceeded: " + result.IsSucceeded);
 
 					if (result.IsSucceeded) {
+						Preferences.Instance.billingInitCompleted = true;
 						AN_Logger.Log("AN_Billing.Inventory.Purchases.Count: " + AN_Billing.Inventory.Purchases.Count);
 						AN_Logger.Log("AN_Billing.Inventory.Products.Count: " + AN_Billing.Inventory.Products.Count);
 
@@ -351,6 +353,14 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 
 	// Consumes a bought pass and credits it once the store confirms
 	private void consumePurchase(string productId, Action onConsumed) {
+		StartCoroutine(consumePurchaseApresChargement(productId, onConsumed));
+	}
+
+	// the credit needs the cloud save loaded (refused before, and the load would overwrite it): wait for it
+	private IEnumerator consumePurchaseApresChargement(string productId, Action onConsumed) {
+		while (!Preferences.Instance.savedGameLoaded) {
+			yield return null;
+		}
 		AN_Billing.Consume(AN_Billing.Inventory.GetPurchaseByProductId(productId), (SA_Result result) => {
 			if (result.IsSucceeded) {
 				onConsumed();

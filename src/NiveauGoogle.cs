@@ -212,7 +212,7 @@ public class NiveauGoogle : MonoBehaviour {
 
 	public void buyBombesPackWithCoins() {
 		if (Preferences.Instance.googleConnected && Preferences.Instance.savedGameLoaded) {
-			if (Preferences.Instance.nbPieces > 200) {
+			if (Preferences.Instance.nbPieces >= 200) {
 				Preferences.Instance.nbPieces = Preferences.Instance.nbPieces - 200;
 				Preferences.Instance.nbBombes = Preferences.Instance.nbBombes + 50;
 
@@ -262,7 +262,7 @@ public class NiveauGoogle : MonoBehaviour {
 
 	public void buy10DaysMultiWithCoins() {
 		if (Preferences.Instance.googleConnected && Preferences.Instance.savedGameLoaded) {
-			if (Preferences.Instance.nbPieces > 100) {
+			if (Preferences.Instance.nbPieces >= 100) {
 				Preferences.Instance.nbPieces = Preferences.Instance.nbPieces - 100;
 
 				addDaysMultiPass(10);	
@@ -276,7 +276,7 @@ public class NiveauGoogle : MonoBehaviour {
 
 	public void buyOneBombeWithCoins() {
 		if (Preferences.Instance.googleConnected && Preferences.Instance.savedGameLoaded) {
-			if (Preferences.Instance.nbPieces > 20) {
+			if (Preferences.Instance.nbPieces >= 20) {
 				Preferences.Instance.nbPieces = Preferences.Instance.nbPieces - 20;
 				Preferences.Instance.nbBombes++;
 
@@ -714,7 +714,7 @@ public class NiveauGoogle : MonoBehaviour {
 		if (!AN_Billing.Inventory.IsProdcutPurchased ("bull_jason")) {
 			//1) Make a purchase
 			GetComponent<MenuControl>().afficheInfo("Purchasing Jason on the play store...");
-			AN_Billing.Purchase(AN_Billing.Inventory.GetProductById("full_version"), (AN_BillingPurchaseResult result) => {
+			AN_Billing.Purchase(AN_Billing.Inventory.GetProductById("bull_jason"), (AN_BillingPurchaseResult result) => {
 
 				AN_Logger.Log("Purchase result.IsSucceeded: " + result.IsSucceeded);
 

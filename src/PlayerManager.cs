@@ -155,13 +155,13 @@ public class PlayerManager : MonoBehaviour
 
         if (www.isNetworkError)
         {
-            this.GetComponent<MainMenuControl>().afficherInGameInfo(www.error);
+            this.GetComponent<MenuControl>().afficheInfo(www.error);
         }
         else
         {
             if (monNodeJ["message"] != null)
             {
-                this.GetComponent<MainMenuControl>().afficherInGameInfo((string)monNodeJ["message"]);
+                this.GetComponent<MenuControl>().afficheInfo((string)monNodeJ["message"]);
             }
             else
             {
@@ -223,13 +223,13 @@ public class PlayerManager : MonoBehaviour
 
 		if (www.isNetworkError)
 		{
-			this.GetComponent<MainMenuControl>().afficherInGameInfo(www.error);
+			this.GetComponent<MenuControl>().afficheInfo(www.error);
 		}
 		else
 		{
 			if (monNodeJ["message"] != null)
 			{
-				this.GetComponent<MainMenuControl>().afficherInGameInfo((string)monNodeJ["message"]);
+				this.GetComponent<MenuControl>().afficheInfo((string)monNodeJ["message"]);
 			}
 			else
 			{
@@ -341,7 +341,7 @@ public class PlayerManager : MonoBehaviour
 		{
 			if (Preferences.Instance.proVersion)
 			{
-				this.GetComponent<MenuControl>().afficheInfo("User " + pseudoCreationIF.text + " connected\nUser auto Log In not allowed with PRO Version.", 2.0f);
+				this.GetComponent<MenuControl>().afficheInfo("User " + pseudoLogInIF.text + " connected\nUser auto Log In not allowed with PRO Version.", 2.0f);
 			}
 			else
 			{

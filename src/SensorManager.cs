@@ -153,7 +153,7 @@ public class SensorManager : MonoBehaviour
                     this.jcReceveur.CallStatic("createInstance", this.numIdHR.ToString(), this.numIdStride.ToString());
                     receveur = this.jcReceveur.GetStatic<AndroidJavaObject>("instance");
                     receveur.Call("setContext", playerActivityContext);
-                    receveur.Call("setStrideId", PlayerPrefs.GetInt("ANTPowerId", 0));
+                    receveur.Call("setStrideId", this.ANTPowerId);
                     receveur.Call("setHRId", PlayerPrefs.GetInt("HRId", 0));
                     this.jcReceveur.CallStatic("setType", 5);
 
@@ -207,7 +207,7 @@ public class SensorManager : MonoBehaviour
                     this.jcReceveur.CallStatic("createInstance", this.numIdHR.ToString(), this.numIdStride.ToString());
                     receveur = this.jcReceveur.GetStatic<AndroidJavaObject>("instance");
                     receveur.Call("setContext", playerActivityContext);
-                    receveur.Call("setStrideId", PlayerPrefs.GetInt("ANTFECId", 0));
+                    receveur.Call("setStrideId", PlayerPrefs.GetInt("ANTFECId" + (Preferences.Instance.windowsClientLoggedIn ? Preferences.Instance.tordalorClientId.ToString() : ""), 0));
                     receveur.Call("setHRId", PlayerPrefs.GetInt("HRId", 0));
                     this.jcReceveur.CallStatic("setType", 8);
                     // The FE-C trainer receives the stored base resistance before it starts.
@@ -307,7 +307,7 @@ public class SensorManager : MonoBehaviour
         }
         this.btleGeneralAdress = PlayerPrefs.GetString("btleGeneralAdress", string.Empty);
         this.btleFTMSBike = PlayerPrefs.GetString("btleFTMSBikeAdress", string.Empty);
-        this.btleFTMSTreadmill = PlayerPrefs.GetString("btleFTMSTreadmill", string.Empty);
+        this.btleFTMSTreadmill = PlayerPrefs.GetString("btleFTMSTreadmillAdress", string.Empty);
     }
 
     public int nbJump;

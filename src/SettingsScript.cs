@@ -700,7 +700,7 @@ public class SettingsScript : MonoBehaviour
     public void Restaurer()
     {
 
-        ANTFECId = PlayerPrefs.GetInt("ANTFECId", 0);
+        ANTFECId = PlayerPrefs.GetInt("ANTFECId" + (Preferences.Instance.windowsClientLoggedIn ? Preferences.Instance.tordalorClientId.ToString() : ""), 0);
         try
         {
             strideId = PlayerPrefs.GetInt("strideId");
@@ -719,7 +719,7 @@ public class SettingsScript : MonoBehaviour
         }
         try
         {
-            ANTPowerId = PlayerPrefs.GetInt("ANTPowerId");
+            ANTPowerId = PlayerPrefs.GetInt("ANTPowerId" + (Preferences.Instance.windowsClientLoggedIn ? Preferences.Instance.tordalorClientId.ToString() : ""));
         }
         catch
         {

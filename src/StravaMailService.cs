@@ -206,7 +206,7 @@ public class StravaMailService : MonoBehaviour
 			string urlToCall = "https://www.strava.com/oauth/authorize?client_id=" + clientId + "&response_type=code&redirect_uri=" + redirectUri + "&scope=" + scope +  "&state=" + state + "&approval_prompt=force";
 
 			//Open web browser with the proper authentication page
-			using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(urlToCall))
+			Application.OpenURL(urlToCall);
 			{
 				while (true)
 				{
@@ -261,6 +261,10 @@ public class StravaMailService : MonoBehaviour
         if (jcReceveur != null)
         {
             jcReceveur.CallStatic("connectToStrava");
+        }
+        else
+        {
+            StartCoroutine(GetStravaCode());
         }
 	}
 

@@ -141,10 +141,10 @@ public class sauvegarderFIT : MonoBehaviour {
         encode.Write(sessionMesg);
 
 
-        // One message object is reused; each field set is overwritten for every record before it
-        // is written.
-        RecordMesg recordMesg = new RecordMesg();
+        // A new message for each record, so a heart rate left unset is not carried over from the
+        // previous record.
         for (uint i = 0; i < enregistrements.Length; ++i) {
+            RecordMesg recordMesg = new RecordMesg();
             recordMesg.SetTimestamp(enregistrements[i].dtime);
             if (Preferences.Instance.ridingMode) {
                 recordMesg.SetDistance(enregistrements[i].distance * 2.5f);

@@ -14,7 +14,7 @@ namespace Host
     {
         public const string Usage =
             "call <object> <Component>.<method> [args] | set <object> <Component>.<field> <value> | key <KeyCode or button> | " +
-            "sensor <speed m/s> [heart rate] [cadence] | wait <seconds> | show <object>";
+            "sensor <speed m/s> [heart rate] [cadence] | flic click|double|hold | wait <seconds> | show <object>";
 
         /// <summary>Runs one command line.</summary>
         public static void Execute(string line)
@@ -32,6 +32,10 @@ namespace Host
                     Engine.Step();
                     break;
                 case "sensor": SensorCommand(rest); break;
+                case "flic":
+                    if (rest != "click" && rest != "double" && rest != "hold") Console.WriteLine("? flic click|double|hold");
+                    else if (!com.tordalor.bike.flicbuttonservice.FlicManageur.Press(rest)) Console.WriteLine("? no Flic button connected");
+                    break;
                 case "wait": Engine.RunFor(float.Parse(rest, CultureInfo.InvariantCulture)); break;
                 case "show": Show(rest); return;
                 default: Console.WriteLine("? unknown command. " + Usage); return;
@@ -192,6 +196,10 @@ namespace Host
                 Console.WriteLine("  " + Path(f.transform, go.transform) + " [field]: " + f.text);
             foreach (Image i in go.GetComponentsInChildren<Image>(true))
                 if (i.sprite != null) Console.WriteLine("  " + Path(i.transform, go.transform) + " [image]: " + i.sprite.name);
+            foreach (SpriteRenderer r in go.GetComponentsInChildren<SpriteRenderer>(true))
+                if (r.sprite != null) Console.WriteLine("  " + Path(r.transform, go.transform) + " [sprite]: " + r.sprite.name);
+            foreach (Leguar.DotMatrix.DotMatrix m in go.GetComponentsInChildren<Leguar.DotMatrix.DotMatrix>(true))
+                Console.WriteLine("  " + Path(m.transform, go.transform) + " [display]: " + m.CurrentText);
             string shown = string.Join(", ", go.GetComponentsInChildren<Animator>(true).Where(a => a.GetBool("Visible")).Select(a => a.gameObject.name));
             if (shown.Length > 0) Console.WriteLine("  panels shown: " + shown);
         }

@@ -77,10 +77,25 @@ namespace Host
             camera.tag = "MainCamera";
             new GameObject("Music Handler", typeof(AudioSource));
 
+            // Track-side boards at half distance: a dot-matrix display blinking the distance to go (in
+            // riding km, 2.5 times the running distance, as DotMatrixDisplayClignotant counts it) and an LED board.
+            GameObject board = Along(new GameObject("DistanceBoard", typeof(SpriteRenderer), typeof(Leguar.DotMatrix.DotMatrix)), null, niveau.distanceTour / 2f, 3f, -LaneWidth);
+            DotMatrixDisplayClignotant display = board.AddComponent<DotMatrixDisplayClignotant>();
+            display.dotMatrixDisplayInScene = board.GetComponent<Leguar.DotMatrix.DotMatrix>();
+            display.cadreImage = board.GetComponent<SpriteRenderer>();
+            display.spriteText = new Sprite { name = "DistanceBoard" };
+            display.clignoter = display.indicateurDistance = true;
+            display.distanceToGo = metres * 2.5f / 2000f;
+            LEDMessage led = Along(new GameObject("LEDBoard", typeof(SpriteRenderer)), null, niveau.distanceTour / 2f, 4f, -LaneWidth).AddComponent<LEDMessage>();
+            led.cadreImage = led.GetComponent<SpriteRenderer>();
+            led.spriteText = new Sprite { name = "LEDText" };
+            led.spriteVide = new Sprite { name = "LEDBlank" };
+
             // The in-game interface: panels shown by their Animator's "Visible", the info toast, the end panel.
             GameObject ui = new GameObject("Interface");
             MainMenuControl menu = ui.AddComponent<MainMenuControl>();
             ui.AddComponent<DataBaseManager>();
+            ui.AddComponent<PlayerInGameManager>();
             foreach (FieldInfo f in typeof(MainMenuControl).GetFields())
                 if (f.FieldType == typeof(GameObject) && f.Name.EndsWith("Panel")) f.SetValue(menu, Obj(f.Name, ui.transform, typeof(Animator)));
             menu.inGameInfoText = Txt("InGameInfoText", menu.inGameInfoPanel.transform);

@@ -25,6 +25,8 @@ namespace Host
                 ui.AddComponent<NiveauGoogle>();
                 PlayerManager players = ui.AddComponent<PlayerManager>();
                 ui.AddComponent<ClientManager>();
+                // The club log-in's other script: it answers through MenuControl and NavigationMenuPrincipal, so it sits beside them.
+                ui.AddComponent<ClientInGameManager>();
                 ui.AddComponent<PUNMenu>();
                 ui.AddComponent<MainMenuInput>();
                 MainMenuGamePadController pad = ui.AddComponent<MainMenuGamePadController>();
@@ -39,6 +41,13 @@ namespace Host
                 new GameObject("connectingToGoogle").transform.SetParent(menu.googleLoadingPanel.transform, false);
                 Make<Text>("timePlayed", root);
                 Make<Text>("dstParcourue", root);
+                Make<Text>("CommentaireTordalor", root).gameObject.AddComponent<commentaireTordalor>();
+                // The coins and bombs labels (NiveauGoogle.majAffichage), GetScore, the shop's price texts.
+                ui.GetComponent<NiveauGoogle>().nbPieces = Make<Text>("nbPieces", root);
+                ui.GetComponent<NiveauGoogle>().nbBombes = Make<Text>("nbBombes", root);
+                Make<GetScore>("Score", root);
+                foreach (FieldInfo f in typeof(MenuControl).GetFields().Where(f => f.FieldType == typeof(Text) && f.Name.StartsWith("google")))
+                    f.SetValue(menu, Make<Text>(f.Name, menu.shoppingPanel.transform));
                 menu.googleButton = Make<Text>("Google Sign In", root).gameObject;
                 menu.userLed = Make<Image>("UserLed", root).gameObject;
                 menu.clientLed = Make<Image>("ClientLed", root).gameObject;
@@ -78,6 +87,7 @@ namespace Host
                 Wire("quitterDefaultButton", menu, menu.quitterPanel.transform, (nav, "onQuitApp"));
                 Wire("rateDefaultButton", menu, menu.ratePanel.transform, (menu, "rateAppClick"));
                 Wire("trainerLevelDefaultButton", menu, menu.trainerLevelPanel.transform, (menu, "saveTrainerResistance"));
+                Wire("downloadDefaultButton", menu, menu.downloadPanel.transform, (nav, "downloadNewVersion"));
 
                 // The player log-in fields: Escape on a field moves to its button below, Enter logs in.
                 Button logIn = Make<Button>("LogIn", menu.proLogInPanel.transform);
@@ -129,6 +139,63 @@ namespace Host
                     SettingsMenuMove move = Make<Button>(tabs[i], settings.transform).gameObject.AddComponent<SettingsMenuMove>();
                     move.type1 = i + 1;
                     move.settingsMenu = settingsMenu;
+                }
+
+                // The settings' fields, each named after its field, on its page (else on "Settings"); the ANT
+                // statuses in the sensor help box are shown by both scripts. The sensor types in SettingsScript.majType's order.
+                settingsScript.strideTypeDropDown.options.AddRange(new[] { "ANT+ Footpod", "Xiaomi MI 1 Band", "Xiaomi MI 2 Band", "Garmin Watch", "BLE Speed Sensor",
+                    "ANT+ Power", "BLE Power", "All Bluetooth devices", "ANT+ FEC Trainer", "FTMS Bike", "FTMS Treadmill" }.Select(o => new Dropdown.OptionData(o)));
+                settingsMenu.garminBox = Make<Image>("garminBox", settingsMenu.sensorPanel.transform).gameObject;
+                settingsMenu.garminWatchAppButton = Make<Button>("garminWatchAppButton", settingsMenu.sensorPanel.transform).gameObject;
+                settingsScript.ANTRadioSensorOk = settingsMenu.antRadioTextStatus = Make<Text>("antRadioTextStatus", settingsMenu.garminBox.transform);
+                settingsScript.ANTUSBSensorOk = settingsMenu.antUSBTextStatus = Make<Text>("antUSBTextStatus", settingsMenu.garminBox.transform);
+                settingsScript.ANTPluginSensorOk = settingsMenu.antPluginTextStatus = Make<Text>("antPluginTextStatus", settingsMenu.garminBox.transform);
+                GameObject[] pages = { settingsMenu.sensorPanel, settingsMenu.hrflicPanel, settingsMenu.uploadPanel, settingsMenu.usersPanel, menu.playerCreatePanel };
+                string[] onPage = { " strideIDTxt ftpTxt labelFTP trainingModeOn trainingModeOff garminBoxText ", " HRIdTxt HROn HROff buttonIdTxt buttonName flicOn flicOff flicAppTextStatus ",
+                    " mailAdressTxt mailAutoOn mailAutoOff stravaAutoOn stravaAutoOff ", " selectedPlayerText numberOfPlayerText mainFitnessIndicator askForPlayerSelectionOn askForPlayerSelectionOff ", " createPInputField " };
+                foreach (Component c in new Component[] { settingsScript, settingsMenu })
+                    foreach (FieldInfo f in c.GetType().GetFields().Where(f => f.GetValue(c) == null && (f.FieldType == typeof(Text) || f.FieldType.IsSubclassOf(typeof(Selectable)))))
+                    {
+                        int page = System.Array.FindIndex(onPage, names => names.Contains(" " + f.Name + " "));
+                        f.SetValue(c, new GameObject(f.Name, f.FieldType).GetComponent(f.FieldType));
+                        ((Component)f.GetValue(c)).transform.SetParent(page < 0 ? settings.transform : pages[page].transform, false);
+                    }
+
+                // The sensor type picked shows its id or address and its help; the sensor search on "Settings", the Flic search on "Flic".
+                settingsScript.strideTypeDropDown.onValueChanged.AddListener(v => Engine.Call(settingsScript, "majType", new object[0]));
+                settingsScript.strideTypeDropDown.onValueChanged.AddListener(v => Engine.Call(settingsMenu, "majTextSensor", new object[0]));
+                ANT_Search search = settings.AddComponent<ANT_Search>();
+                search.ifStride = search.strideIdInput = settingsScript.strideIDTxt;
+                search.ifHR = settingsScript.HRIdTxt;
+                search.dropdownmenu = settingsScript.strideTypeDropDown;
+                settingsScript.flicObject = Make<Image>("Flic", settingsMenu.hrflicPanel.transform).gameObject;
+                FlicSearch flic = settingsScript.flicObject.AddComponent<FlicSearch>();
+                flic.t1 = settingsScript.buttonIdTxt;
+                flic.t2 = settingsScript.buttonName;
+                menu.backGroundScanningPanel.AddComponent<BackgroundScanning>().settingsObject = settingsScript;
+
+                // The AI levels 1 to 20 (the level in each button's text) and the four local players' selectors.
+                settingsScript.AILevelSelectors = new Image[20];
+                for (int i = 0; i < 20; i++)
+                {
+                    AILevelSelector ai = (settingsScript.AILevelSelectors[i] = Make<Image>("AILevel" + (i + 1), settingsMenu.usersPanel.transform)).gameObject.AddComponent<AILevelSelector>();
+                    Make<Text>("Level", ai.transform).text = (i + 1).ToString();
+                    ai.availableColor = Color.white;
+                    ai.selectedColor = Color.blue;
+                    ai.unavailableColor = Color.grey;
+                }
+                settingsScript.TableauPlayerSelector = new PlayerSelector[4];
+                for (int i = 0; i < 4; i++)
+                {
+                    PlayerSelector p = settingsScript.TableauPlayerSelector[i] = Make<Image>("PlayerSelector" + (i + 1), menu.playerSelectorPanel.transform).gameObject.AddComponent<PlayerSelector>();
+                    p.playerNumber = i + 1;
+                    p.settingsScript = settingsScript;
+                    p.labelPlayer = Make<Text>("Name", p.transform);
+                    p.fitnessLevelI = Make<Image>("FitnessLevel", p.transform);
+                    p.fitnessLevelText = Make<Text>("FitnessLevelText", p.fitnessLevelI.transform);
+                    p.availableColor = Color.white;
+                    p.selectedColor = Color.blue;
+                    p.unavailableColor = Color.grey;
                 }
             }
 

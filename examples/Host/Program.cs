@@ -14,6 +14,7 @@ namespace Host
         {
             Engine.Reset();
             Scenes.RegisterAll();
+            Browser.Start();
             if (Engine.HasScene(Scenes.Menu)) Engine.LoadScene(Scenes.Menu);
             else Console.WriteLine("No scene registered; running the loop only.");
 

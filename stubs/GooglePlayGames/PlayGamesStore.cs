@@ -140,13 +140,17 @@ namespace GooglePlayGames
             return r;
         }
 
-        /// <summary>Keeps the player's best score on the board; answers the best.</summary>
+        /// <summary>
+        /// Keeps the player's best score on the board; answers the best. A level's board (YOUR_LEADERBOARD_TRACK100_ID...) holds race
+        /// times in ms, set "smaller is better" in the Play Console; the others keep the highest.
+        /// </summary>
         internal static long ReportScore(string player, string board, long score)
         {
             StoreFile f = Load();
             PlayerRecord p = Player(f, player);
             long best;
-            if (!p.Leaderboards.TryGetValue(board, out best) || score > best)
+            bool times = System.Text.RegularExpressions.Regex.IsMatch(board, "(TRACK|STEEPLE|TRAIL|CASTLE|SPACE)[0-9]+_ID$");
+            if (!p.Leaderboards.TryGetValue(board, out best) || (times ? score < best : score > best))
             {
                 best = score;
                 p.Leaderboards[board] = score;

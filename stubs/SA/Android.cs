@@ -79,14 +79,21 @@ namespace SA.Android.Content.Pm
             "com.dsi.ant.plugins.antplus"   // ANT+ Plugins Service
         };
 
+        static readonly HashSet<string> s_Removed = new HashSet<string>();
+
+        static AN_PackageManager() { Engine.AddResetHook(s_Removed.Clear); }
+
         internal AN_PackageManager()
         {
         }
 
+        /// <summary>Stand-in only: a test's phone lacks that package until the engine is reset.</summary>
+        public static void UninstallForTest(string packageName) { s_Removed.Add(packageName); }
+
         /// <summary>The package's info if it is installed, else null (Android throws NameNotFoundException; the plugin answers null).</summary>
         public AN_PackageInfo GetPackageInfo(string packageName, int flags)
         {
-            if (Array.IndexOf(s_Installed, packageName) >= 0)
+            if (Array.IndexOf(s_Installed, packageName) >= 0 && !s_Removed.Contains(packageName))
             {
                 return new AN_PackageInfo(packageName);
             }

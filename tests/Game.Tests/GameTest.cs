@@ -24,6 +24,11 @@ namespace Game.Tests
             DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataPath);
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
+            // The outside servers' stand-ins, started once in process (stubs/Servers/setup run as root), emptied for each
+            // test; ports already taken are served by another process (./start.sh, another test run), not by this Store.
+            try { System.Threading.Tasks.Task.Run(() => Servers.Program.StartAsync()).GetAwaiter().GetResult(); }
+            catch (IOException e) when (e.InnerException != null && e.InnerException.GetType().Name == "AddressInUseException") { }
+            Servers.Store.Clear();
             Engine.RealTime = false;
             Engine.FrameTime = 1f / 30f;
             Engine.Reset();
