@@ -547,6 +547,7 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
             valeurMoonRunLTurn = sensor.valeurMoonRunLTurn;
             strideConnected = sensor.strideConnected;
             valeurCad = sensor.valeurCad;
+            valeurHR = sensor.valeurHR;
             valeurSteps = sensor.valeurSteps;
             valeurSpeed = sensor.valeurSpeed;
             valeurkcal = sensor.valeurkcal;

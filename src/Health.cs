@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Health of a racer or an enemy. Damage takes health away, knocks back and gives a short
-/// invincibility; at zero a racer starts again at its respawn point (PlayerExtras.onRespawnPlayer)
-/// and anything else dies.
+/// invincibility; at zero the local racer starts again (PlayerExtras.onRespawnPlayer) and anything
+/// else dies.
 /// </summary>
 public class Health : MonoBehaviour
 {
@@ -39,10 +39,9 @@ public class Health : MonoBehaviour
         invincibility = true;
         if (currentHealth == 0)
         {
-            PlayerExtras racer = GetComponent<PlayerExtras>();
-            if (racer != null)
+            if (CompareTag("Player"))
             {
-                racer.onRespawnPlayer(respawnPoint);
+                GetComponent<PlayerExtras>().onRespawnPlayer(respawnPoint);
             }
             else
             {
@@ -61,11 +60,16 @@ public class Health : MonoBehaviour
     public virtual void EndInvincibility()
     {
         invincibility = false;
+        PlayerExtras racer = GetComponent<PlayerExtras>();
+        if (racer != null)
+        {
+            racer.pretACourir = true;
+        }
     }
 
     /// <summary>
-    /// For a racer, called on the new racer that onRespawnPlayer puts at the respawn point: full
-    /// health and invincible for a moment.
+    /// For a racer, called on the new racer that onRespawnPlayer puts in the race, held there
+    /// (pretACourir false): full health and invincible for a moment, then it runs again.
     /// </summary>
     public virtual void Dead()
     {

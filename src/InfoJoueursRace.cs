@@ -499,9 +499,9 @@ public class InfoJoueursRace : MonoBehaviour
             ke = _player.GetComponent<PlayerExtras>().kEndurance;
         }
 
-        // Player references are cached on the first frame that finds the "Player" tag; display
-        // updates start on the next frame.
-        if (ReferenceEquals(_player, null))
+        // Player references are cached on the first frame that finds the "Player" tag, and again
+        // once a respawn has replaced it; display updates start on the next frame.
+        if (_player == null)
         {
             _player = GameObject.FindGameObjectWithTag("Player");
             _pe = _player.GetComponent<PlayerExtras>();

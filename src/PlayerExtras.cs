@@ -169,12 +169,16 @@ public class PlayerExtras : Photon.PunBehaviour {
     public void onRespawnPlayer(Vector3 respawnPoint)
     {
         Niveau niveau = GameObject.Find("Parametres").GetComponent<Niveau>();
-        niveau.joueurLocal = GameObject.Instantiate<GameObject>(niveau.playerPrefabs[Preferences.Instance.joueurChoisi], respawnPoint, Quaternion.identity);
-        niveau.TableauJoueur[0] = niveau.joueurLocal.GetComponent<PlayerExtras>();
+        niveau.joueurLocal = GameObject.Instantiate<GameObject>(niveau.playerPrefabs[(Preferences.Instance.ridingMode ? Preferences.Instance.nbCharacters : 0) + Preferences.Instance.joueurChoisi], respawnPoint, Quaternion.identity);
+        niveau.TableauJoueur[System.Array.IndexOf(niveau.TableauJoueur, this)] = niveau.joueurLocal.GetComponent<PlayerExtras>();
         PlayerExtras player = niveau.joueurLocal.GetComponent<PlayerExtras>();
      
         copyPlayerExtra(this, player);
         GameObject.FindGameObjectWithTag("MainCamera").GetComponent<SmoothFollow2D>().target = niveau.joueurLocal.transform;
+        GameObject.Find("BandeauBas").GetComponent<InfoJoueursRace>().joueurLocal = niveau.joueurLocal.transform;
+        // The race has started: the new racer's sensor must not start it again.
+        ANT_Mobile_Stride_HR capteur = niveau.joueurLocal.GetComponent<ANT_Mobile_Stride_HR>();
+        capteur.razDepartEffectue = capteur.ordreSynchroDepartEnvoye = true;
         player.pretACourir = false;
         niveau.joueurLocal.GetComponent<Health>().Dead();
         Destroy(gameObject);

@@ -536,6 +536,8 @@ public class SensorManager : MonoBehaviour
                     scanning = false;
                     this.stopSearchSensor();
                     if (GameObject.Find("Interface") != null) GameObject.Find("Interface").GetComponent<MenuControl>().afficheInfo("Sensor not found, please try again", 3);
+                    // stopSearchSensor has released the plugin (jcReceveur is null): nothing more to read.
+                    return;
                 }
             }
 

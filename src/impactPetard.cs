@@ -4,8 +4,8 @@ public class impactPetard : Photon.PunBehaviour {
     public bool impactPositif;
     public bool impactPositif2;
     public string createur;
-    // Use this for initialization
-    void Start () {
+    // Use this for initialization (at once: the explosion can touch a racer before a Start)
+    void Awake () {
         impactPositif = false;
     }
 

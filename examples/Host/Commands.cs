@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using com.tordalor.running.xiaomimiband;
 
 namespace Host
 {
@@ -14,7 +15,7 @@ namespace Host
     {
         public const string Usage =
             "call <object> <Component>.<method> [args] | set <object> <Component>.<field> <value> | key <KeyCode or button> | " +
-            "sensor <speed m/s> [heart rate] [cadence] | flic click|double|hold | wait <seconds> | show <object>";
+            "sensor <speed m/s> [heart rate] [cadence] | flic click|double|hold | belt [jump|squat|turn] | wait <seconds> | show <object>";
 
         /// <summary>Runs one command line.</summary>
         public static void Execute(string line)
@@ -36,6 +37,7 @@ namespace Host
                     if (rest != "click" && rest != "double" && rest != "hold") Console.WriteLine("? flic click|double|hold");
                     else if (!com.tordalor.bike.flicbuttonservice.FlicManageur.Press(rest)) Console.WriteLine("? no Flic button connected");
                     break;
+                case "belt": Belt(rest); break;
                 case "wait": Engine.RunFor(float.Parse(rest, CultureInfo.InvariantCulture)); break;
                 case "show": Show(rest); return;
                 default: Console.WriteLine("? unknown command. " + Usage); return;
@@ -170,6 +172,16 @@ namespace Host
             return System.Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
         }
 
+        /// <summary>The paired Bluetooth device is a MoonRun belt (found from now on); "jump", "squat" or "turn" counts one.</summary>
+        static void Belt(string move)
+        {
+            SmartBandManager.moonRunTrouve = 1;
+            if (move == "jump") SmartBandManager.jumps++;
+            else if (move == "squat") SmartBandManager.squats++;
+            else if (move == "turn") SmartBandManager.rturn++;
+            else if (move != "") Console.WriteLine("? belt [jump|squat|turn]");
+        }
+
         static void SensorCommand(string rest)
         {
             string[] v = rest.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -179,7 +191,7 @@ namespace Host
                 v.Length > 2 ? int.Parse(v[2]) : Android.Sensor.Cadence);
         }
 
-        /// <summary>The texts, fields and sprites under an object (inactive ones marked), its panels shown, and what OnGUI drew in the last frame.</summary>
+        /// <summary>An object's position, the texts, fields and sprites under it (inactive ones marked), its panels shown, and what OnGUI drew in the last frame.</summary>
         static void Show(string name)
         {
             if (name == "gui")
@@ -189,7 +201,7 @@ namespace Host
             }
             GameObject go = Find(name);
             if (go == null) { Console.WriteLine("? no object named " + name); return; }
-            Console.WriteLine(go.name + (go.activeInHierarchy ? "" : " (inactive)"));
+            Console.WriteLine(go.name + (go.activeInHierarchy ? "" : " (inactive)") + " at " + go.transform.position);
             foreach (Text t in go.GetComponentsInChildren<Text>(true))
                 if (!string.IsNullOrEmpty(t.text)) Console.WriteLine("  " + Path(t.transform, go.transform) + (t.gameObject.activeInHierarchy ? "" : " (inactive)") + ": " + t.text);
             foreach (InputField f in go.GetComponentsInChildren<InputField>(true))

@@ -54,6 +54,7 @@ namespace Host
             for (int k = 0; k < niveau.playerPrefabs.Length; k++)
             {
                 niveau.playerPrefabs[k] = Racer(k % Avatars.Length, k >= Avatars.Length, true);
+                Resources.Register("Player" + k, niveau.playerPrefabs[k]);
                 niveau.AIPrefabs[k] = Racer(k % Avatars.Length, k >= Avatars.Length, false);
             }
             // Coins on lane 0 (Niveau shifts them to the local racer's lane); hurdles on every lane of a steeple.
@@ -69,13 +70,22 @@ namespace Host
                 {
                     for (int r = 1; r <= HurdleRows; r++)
                         for (int i = 0; i < Lanes; i++)
-                            Along(new GameObject("Haie", typeof(Animator), typeof(BoxCollider), typeof(ContactHaie)), g.transform, r * niveau.distanceTour / (HurdleRows + 1), 0.5f, i * LaneWidth);
+                            Along(new GameObject("Haie", typeof(Animator), typeof(BoxCollider), typeof(ContactHaie), typeof(MeshRenderer), typeof(CustomMaterialMobile)), g.transform, r * niveau.distanceTour / (HurdleRows + 1), 0.5f, i * LaneWidth);
                 });
             }
 
             GameObject camera = new GameObject("Player Camera", typeof(Camera), typeof(SmoothFollow2D));
             camera.tag = "MainCamera";
             new GameObject("Music Handler", typeof(AudioSource));
+            // Online: the room's start and the bombs' relay on a scene view (id 1); the racers are
+            // "Player<N>" under Resources (PhotonNetwork.Instantiate).
+            new GameObject("PUNManager", typeof(PhotonView)).AddComponent<PUNMultiplayerManager>().photonView.viewID = 1;
+            Features(niveau, type, step);
+            // Online, the racers' bomb is also "Petard" under Resources: it and its explosion zone are networked views.
+            GameObject bombe = niveau.playerPrefabs[0].GetComponent<PlayerExtras>().petard;
+            bombe.AddComponent<PhotonView>();
+            bombe.GetComponent<Petard>().colliderZone.AddComponent<PhotonView>();
+            Resources.Register("Petard", bombe);
 
             // Track-side boards at half distance: a dot-matrix display blinking the distance to go (in
             // riding km, 2.5 times the running distance, as DotMatrixDisplayClignotant counts it) and an LED board.
@@ -159,7 +169,7 @@ namespace Host
             for (int k = 0; k < p.Length; k++) p[k] = new Vector3(k * step, hill * (1f - Mathf.Cos(k * Mathf.PI / 5f)), lane * LaneWidth);
             for (int k = 0; k < p.Length; k++)
             {
-                Transform t = Obj("Waypoint" + k, go.transform).transform;
+                Transform t = Obj("Waypoint" + k, go.transform, typeof(MeshRenderer), typeof(WaypointMaterialChange)).transform;
                 t.position = p[k];
                 t.rotation = Quaternion.LookRotation(p[Mathf.Min(k + 1, p.Length - 1)] - p[Mathf.Max(k - 1, 0)]);
             }
@@ -172,6 +182,8 @@ namespace Host
             return Engine.Prefab(Avatars[avatar] + (riding ? "Rider" : "") + (local ? "" : "AI"), g =>
             {
                 g.tag = local ? "Player" : "OtherPlayers";
+                // Online, NetworkPlayer starts first: it numbers the racer (its lane) before MoveOnPath3 places it.
+                if (local) g.AddComponent<NetworkPlayer>().gameObject.AddComponent<PhotonView>();
                 g.AddComponent<CharacterController>();
                 g.AddComponent<Animator>();
                 PlayerExtras pe = g.AddComponent<PlayerExtras>();
@@ -180,6 +192,7 @@ namespace Host
                 pe.kSpeed = Preferences.joeurToCoef(avatar);
                 g.AddComponent<MoveOnPath3>().isBike = riding;
                 g.AddComponent<ColliderManager>();
+                RacerExtras(g, riding, local);
                 if (riding) g.AddComponent<RideSpeed>();
                 if (!local)
                 {

@@ -75,6 +75,16 @@ namespace Host
                 foreach (FieldInfo f in typeof(NavigationMenuPrincipal).GetFields().Where(f => f.FieldType == typeof(GameObject) && f.Name.StartsWith("d")))
                     f.SetValue(nav, Make<Image>(f.Name, sel).gameObject);
                 nav.txtSelection = Make<Text>("TxtSelection", sel).gameObject;
+                // Online: the start-delay buttons beside Play, and the rooms panel's entries (PUNMenu fills them from the lobby's list).
+                Make<InfoStartButton>("Start1Min", sel);
+                Make<InfoStartButton>("Start5Min", sel);
+                for (int i = 1; i <= 5; i++)
+                {
+                    RoomJoiner room = Make<RoomJoiner>("Room" + i, menu.multiplayerRoomsPanel.transform);
+                    room.bouton = room.gameObject.AddComponent<Button>();
+                    room.icone = Make<Image>("Icon", room.transform);
+                    room.texte = Make<Text>("Text", room.transform);
+                }
 
                 // The buttons that the menu selects and that Enter then presses, with their listeners.
                 Button play = Wire("mainMenuSelectedButton", menu, root, (menu, "TogglePlaySoloPanel"));

@@ -3,7 +3,8 @@
 // activity bike.tordalor.hrservice.multidevicesearch.Activity_MultiDeviceSearchSampler (a class
 // handle only). A scan finds one device about a second later (the stride-side device has ANT id
 // 12345, the strap 54321); once started, the devices report what Android.Sensor holds and count
-// distance, steps and kcal over time, on the devices' clock (see DeviceClock.cs).
+// distance, steps and kcal over time, on the devices' clock (see DeviceClock.cs). Each receiver holds
+// its own access to the stride-side device: stopping an older receiver leaves the latest one's.
 using System;
 using System.Collections.Generic;
 using Android;
@@ -24,13 +25,14 @@ namespace bike.tordalor.hrservice
         static readonly List<float> s_TrainerValues = new List<float>();
         static int s_StrideTrouve, s_HRTrouve, s_Type;
         static bool s_HRStarted;
+        static ANTHrReceiver s_Owner;
         static int s_SavedStrideId, s_SavedHRId;
 
         static ANTHrReceiver() { Engine.AddResetHook(Reset); }
 
         static void Reset()
         {
-            instance = null;
+            instance = s_Owner = null;
             s_StrideScan.Cancel();
             s_HRScan.Cancel();
             s_Odometer.Reset();
@@ -182,6 +184,7 @@ namespace bike.tordalor.hrservice
         public void demarrerStride()
         {
             Poll();
+            s_Owner = this;
             if (s_Odometer.Running) return;
             s_Odometer.Clear();
             s_Odometer.Start();
@@ -199,6 +202,7 @@ namespace bike.tordalor.hrservice
         public void stopperStride()
         {
             Poll();
+            if (s_Owner != this) return;
             s_Odometer.Stop();
         }
 

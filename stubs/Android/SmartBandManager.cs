@@ -6,7 +6,7 @@
 // "C4:7C:8D:6A:2B:10"; once its service is started on a well-formed address, the device reports
 // what Android.Sensor holds and counts distance and steps over time, on the devices' clock (see
 // DeviceClock.cs). A type-7 device turns out to be a BLE foot pod (type 4) once connected. The belt's
-// jumps, squats and turns stay 0 unless a test sets them.
+// jumps, squats and turns stay 0 unless a test or the host's `belt` command sets them.
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using Android;
@@ -75,7 +75,7 @@ namespace com.tordalor.running.xiaomimiband
 
         /// <summary>The device type (see the header); a type-7 device reports its own type once connected.</summary>
         public static int type;
-        /// <summary>1 when the connected device is a MoonRun belt (never, unless a test sets it).</summary>
+        /// <summary>1 when the connected device is a MoonRun belt (never, unless a test or the host's `belt` sets it).</summary>
         public static int moonRunTrouve;
         /// <summary>The belt's counters and its direction (0: worn the right way up).</summary>
         public static int jumps, squats, rturn, lturn, direction;

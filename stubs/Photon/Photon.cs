@@ -1,7 +1,12 @@
-// Stand-in for Photon PUN classic (the global PhotonNetwork, PhotonView, PhotonPlayer, PhotonStream,
-// RPCs; the Photon namespace's MonoBehaviour and PunBehaviour; ExitGames.Client.Photon.Hashtable).
-// Plain and in process: until a connection is made, the game is offline (not connected) with a local
-// player; RPCs reach the views that are in this process.
+// Stand-in for Photon PUN classic and its cloud (the global PhotonNetwork, PhotonView, PhotonPlayer,
+// PhotonStream, Room, RPCs; the Photon namespace's MonoBehaviour and PunBehaviour;
+// ExitGames.Client.Photon.Hashtable). Plain and in process: offline until ConnectUsingSettings, then in
+// the lobby, whose room list holds the rooms made in this process and those a test adds. There is no
+// other real player: a test joins one to a room (AddPlayerForTest), instantiates its views here with
+// isMine false, and gives its streams and RPCs (SerializeForTest, RpcForTest). RPCs reach the views in
+// this process (All at once, AllViaServer as it comes back from the server: on the next frame's Update,
+// while the message queue runs); those meant for the others are kept in SentToOthers. The callbacks are
+// called at once on every PunBehaviour in the scene.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,11 +29,10 @@ namespace ExitGames.Client.Photon
 public struct PhotonMessageInfo
 {
     public PhotonPlayer sender;
-    public double timestamp;
     public PhotonView photonView;
 }
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
+public enum PhotonTargets { All, Others, AllViaServer }
 
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute
@@ -37,36 +41,44 @@ public class PunRPC : Attribute
 
 public class PhotonPlayer
 {
-    public PhotonPlayer(int id, string nickName, bool isLocal)
+    public PhotonPlayer(int id, string nickName)
     {
         ID = id;
         NickName = nickName;
-        IsLocal = isLocal;
     }
 
     public int ID { get; private set; }
     public string NickName { get; set; }
-    public bool IsLocal { get; private set; }
-    public bool IsMasterClient { get { return PhotonNetwork.room == null ? IsLocal : PhotonNetwork.room.MasterClientId == ID; } }
     public Hashtable CustomProperties { get; private set; } = new Hashtable();
 
     public void SetCustomProperties(Hashtable propertiesToSet)
     {
         foreach (KeyValuePair<object, object> kv in propertiesToSet) CustomProperties[kv.Key] = kv.Value;
     }
-
-    public override string ToString() { return "#" + ID + " '" + NickName + "'"; }
 }
 
-public class Room
+public class RoomInfo
 {
+    internal readonly List<PhotonPlayer> Players = new List<PhotonPlayer>();
+    internal PhotonPlayer Master;
+
     public string Name { get; internal set; }
     public bool IsOpen { get; set; } = true;
-    public bool IsVisible { get; set; } = true;
     public int MaxPlayers { get; set; }
     public int PlayerCount { get { return Players.Count; } }
-    public int MasterClientId { get; internal set; }
-    internal readonly List<PhotonPlayer> Players = new List<PhotonPlayer>();
+}
+
+public class Room : RoomInfo
+{
+}
+
+public class RoomOptions
+{
+    public byte MaxPlayers;
+}
+
+public class TypedLobby
+{
 }
 
 public class PhotonStream
@@ -81,8 +93,6 @@ public class PhotonStream
     }
 
     public bool isWriting { get; private set; }
-    public bool isReading { get { return !isWriting; } }
-    public int Count { get { return m_Data.Count; } }
     public void SendNext(object obj) { m_Data.Add(obj); }
     public object ReceiveNext() { return m_Read < m_Data.Count ? m_Data[m_Read++] : null; }
     public object[] ToArray() { return m_Data.ToArray(); }
@@ -95,19 +105,13 @@ namespace Photon
         public PhotonView photonView { get { return GetComponent<PhotonView>(); } }
     }
 
-    /// <summary>The PUN callbacks, called by the stand-in on every PunBehaviour in the scene.</summary>
+    /// <summary>The PUN callbacks that the scripts override.</summary>
     public class PunBehaviour : MonoBehaviour
     {
-        public virtual void OnConnectedToMaster() { }
         public virtual void OnJoinedLobby() { }
         public virtual void OnReceivedRoomListUpdate() { }
-        public virtual void OnCreatedRoom() { }
         public virtual void OnJoinedRoom() { }
         public virtual void OnPhotonJoinRoomFailed(object[] codeAndMsg) { }
-        public virtual void OnPhotonCreateRoomFailed(object[] codeAndMsg) { }
-        public virtual void OnLeftRoom() { }
-        public virtual void OnDisconnectedFromPhoton() { }
-        public virtual void OnPhotonPlayerConnected(PhotonPlayer newPlayer) { }
         public virtual void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer) { }
     }
 }
@@ -122,14 +126,15 @@ public class PhotonView : Photon.MonoBehaviour
         set { PhotonNetwork.RegisterView(this, value); m_ViewId = value; }
     }
 
-    /// <summary>The player whose view this is (the local player's unless a remote player instantiated it).</summary>
+    /// <summary>The player who instantiated the view (null for a scene object's view).</summary>
     public PhotonPlayer owner { get; internal set; }
-    public bool isMine { get { return owner == null || owner.IsLocal; } }
-    public List<Component> ObservedComponents { get; set; } = new List<Component>();
+    public bool isMine { get { return owner == null || owner == PhotonNetwork.player; } }
 
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
-        PhotonNetwork.SendRpc(this, methodName, target, parameters ?? new object[0]);
+        if (PhotonNetwork.room != null) PhotonNetwork.SentToOthers.Add(new KeyValuePair<string, object[]>(methodName, parameters));
+        if (target == PhotonTargets.All) PhotonNetwork.Deliver(this, methodName, parameters, PhotonNetwork.player);
+        if (target == PhotonTargets.AllViaServer) PhotonNetwork.Later(() => { if (this) PhotonNetwork.Deliver(this, methodName, parameters, PhotonNetwork.player); });
     }
 
     void OnDestroy() { PhotonNetwork.ForgetView(this); }
@@ -138,10 +143,13 @@ public class PhotonView : Photon.MonoBehaviour
 public static class PhotonNetwork
 {
     static readonly Dictionary<int, PhotonView> s_Views = new Dictionary<int, PhotonView>();
+    static readonly List<Room> s_Rooms = new List<Room>();
+    static readonly List<Action> s_Incoming = new List<Action>();
+    static PhotonHandler s_Handler;
     static PhotonPlayer s_Local;
-    static int s_LastViewId;
+    static int s_LastPlayerId, s_LastViewId;
 
-    /// <summary>Stand-in only: the RPCs sent to other players (Others, or All/AllViaServer while in a room), oldest first.</summary>
+    /// <summary>Stand-in only: the RPCs sent while in a room (what the other players receive), oldest first.</summary>
     public static readonly List<KeyValuePair<string, object[]>> SentToOthers = new List<KeyValuePair<string, object[]>>();
 
     static PhotonNetwork() { Engine.AddResetHook(Reset); }
@@ -149,43 +157,86 @@ public static class PhotonNetwork
     static void Reset()
     {
         s_Views.Clear();
+        s_Rooms.Clear();
+        s_Incoming.Clear();
+        s_Handler = null;
+        isMessageQueueRunning = true;
         SentToOthers.Clear();
-        s_Local = new PhotonPlayer(1, "", true);
+        s_Local = new PhotonPlayer(s_LastPlayerId = 1, "");
         s_LastViewId = 0;
         connected = false;
         room = null;
-        isMessageQueueRunning = true;
     }
 
-    public static bool connected { get; internal set; }
+    public static bool connected { get; private set; }
     public static bool isMessageQueueRunning { get; set; } = true;
-    public static Room room { get; internal set; }
-    public static PhotonPlayer player { get { return s_Local ?? (s_Local = new PhotonPlayer(1, "", true)); } }
+    public static Room room { get; private set; }
+    public static PhotonPlayer player { get { return s_Local ?? (s_Local = new PhotonPlayer(s_LastPlayerId = 1, "")); } }
     public static string playerName { get { return player.NickName; } set { player.NickName = value; } }
-    public static bool isMasterClient { get { return !connected || room == null || player.IsMasterClient; } }
+    public static bool isMasterClient { get { return room == null || room.Master == player; } }
     public static PhotonPlayer[] playerList { get { return room == null ? new[] { player } : room.Players.ToArray(); } }
 
-    public static void Disconnect()
+    /// <summary>Connects to the cloud and joins its lobby.</summary>
+    public static bool ConnectUsingSettings(string gameVersion)
     {
-        if (!connected) return;
-        if (room != null) LeaveRoom(false);
-        connected = false;
-        Callback("OnDisconnectedFromPhoton");
+        connected = true;
+        Callback("OnJoinedLobby");
+        Callback("OnReceivedRoomListUpdate");
+        return true;
+    }
+
+    public static RoomInfo[] GetRoomList() { return s_Rooms.ToArray(); }
+
+    public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
+    {
+        if (!connected || room != null || s_Rooms.Any(r => r.Name == roomName))
+        {
+            Debug.LogError("CreateRoom failed: " + (connected ? "room " + roomName + " exists or already in a room" : "not connected"));
+            return false;
+        }
+        Room r = new Room { Name = roomName, MaxPlayers = roomOptions.MaxPlayers, Master = player };
+        s_Rooms.Add(r);
+        return Enter(r);
     }
 
     public static bool JoinRoom(string roomName)
     {
-        Debug.Log("PhotonNetwork.JoinRoom(" + roomName + ") while not connected");
-        return false;
+        Room r = s_Rooms.FirstOrDefault(x => x.Name == roomName);
+        if (!connected || room != null || r == null || !r.IsOpen || r.PlayerCount >= r.MaxPlayers)
+        {
+            Callback("OnPhotonJoinRoomFailed", (object)new object[] { (short)32758, r == null ? "Game does not exist" : "Game closed or full" });
+            return false;
+        }
+        return Enter(r);
+    }
+
+    static bool Enter(Room r)
+    {
+        r.Players.Add(player);
+        room = r;
+        Callback("OnJoinedRoom");
+        return true;
     }
 
     public static bool LeaveRoom(bool becomeInactive = true)
     {
         if (room == null) return false;
-        room.Players.Remove(player);
+        Leave(room, player);
         room = null;
-        Callback("OnLeftRoom");
         return true;
+    }
+
+    static void Leave(Room r, PhotonPlayer p)
+    {
+        r.Players.Remove(p);
+        if (r.Master == p) r.Master = r.Players.FirstOrDefault();
+        if (r.PlayerCount == 0) s_Rooms.Remove(r);
+    }
+
+    public static void Disconnect()
+    {
+        LeaveRoom();
+        connected = false;
     }
 
     public static void LoadLevel(string levelName)
@@ -196,29 +247,16 @@ public static class PhotonNetwork
 
     public static int GetPing() { return connected ? 30 : 0; }
 
-    public static int AllocateViewID() { return ++s_LastViewId + player.ID * 1000; }
+    public static int AllocateViewID() { return player.ID * 1000 + ++s_LastViewId; }
 
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
     {
-        GameObject prefab = Resources.Load(prefabName) as GameObject;
-        if (prefab == null)
-        {
-            Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder (and not in a subfolder)");
-            return null;
-        }
-        GameObject go = UnityEngine.Object.Instantiate(prefab, position, rotation);
-        PhotonView view = go.GetComponent<PhotonView>();
-        if (view != null)
-        {
-            view.owner = player;
-            view.viewID = AllocateViewID();
-        }
-        return go;
+        return InstantiateForTest(player, prefabName, position, rotation);
     }
 
     internal static void RegisterView(PhotonView view, int id)
     {
-        if (view.viewID != 0) s_Views.Remove(view.viewID);
+        ForgetView(view);
         if (id != 0) s_Views[id] = view;
     }
 
@@ -228,17 +266,10 @@ public static class PhotonNetwork
         if (s_Views.TryGetValue(view.viewID, out v) && v == (object)view) s_Views.Remove(view.viewID);
     }
 
-    internal static void SendRpc(PhotonView view, string method, PhotonTargets target, object[] args)
-    {
-        bool toSelf = target != PhotonTargets.Others && target != PhotonTargets.OthersBuffered
-            && (target != PhotonTargets.MasterClient || isMasterClient);
-        if (room != null && target != PhotonTargets.MasterClient) SentToOthers.Add(new KeyValuePair<string, object[]>(method, args));
-        if (toSelf) Deliver(view, method, args, player);
-    }
-
     /// <summary>Calls the [PunRPC] method of that name on the view's object, as a message from `sender`.</summary>
-    public static void Deliver(PhotonView view, string method, object[] args, PhotonPlayer sender)
+    internal static void Deliver(PhotonView view, string method, object[] args, PhotonPlayer sender)
     {
+        args = args ?? new object[0];
         bool found = false;
         foreach (Component c in view.GetComponents<UnityEngine.MonoBehaviour>())
         {
@@ -246,9 +277,8 @@ public static class PhotonNetwork
                 .FirstOrDefault(x => x.Name == method && x.IsDefined(typeof(PunRPC), true) && Fits(x, args));
             if (m == null) continue;
             found = true;
-            object[] a = args;
-            if (m.GetParameters().Length == args.Length + 1)
-                a = args.Concat(new object[] { new PhotonMessageInfo { sender = sender, photonView = view } }).ToArray();
+            object[] a = m.GetParameters().Length == args.Length ? args
+                : args.Concat(new object[] { new PhotonMessageInfo { sender = sender, photonView = view } }).ToArray();
             try { m.Invoke(c, a); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
         }
@@ -261,9 +291,93 @@ public static class PhotonNetwork
         return ps.Length == args.Length || (ps.Length == args.Length + 1 && ps[ps.Length - 1].ParameterType == typeof(PhotonMessageInfo));
     }
 
-    internal static void Callback(string name, params object[] args)
+    /// <summary>What comes back from the server, run by the "PhotonMono" object's Update while the message queue runs.</summary>
+    internal static void Later(Action message)
+    {
+        s_Incoming.Add(message);
+        if (s_Handler != null) return;
+        s_Handler = new GameObject("PhotonMono").AddComponent<PhotonHandler>();
+        UnityEngine.Object.DontDestroyOnLoad(s_Handler.gameObject);
+    }
+
+    internal class PhotonHandler : UnityEngine.MonoBehaviour
+    {
+        void Update()
+        {
+            while (isMessageQueueRunning && s_Incoming.Count > 0)
+            {
+                Action message = s_Incoming[0];
+                s_Incoming.RemoveAt(0);
+                message();
+            }
+        }
+    }
+
+    static void Callback(string name, params object[] args)
     {
         foreach (Photon.PunBehaviour b in UnityEngine.Object.FindObjectsOfType<Photon.PunBehaviour>())
             Engine.Call(b, name, args);
+    }
+
+    // ---------------------------------------------------------------- stand-in only: the other players
+
+    /// <summary>
+    /// Stand-in only: another player, with these custom properties, joins the room of that name (made
+    /// in the lobby's list, with that player as its master, if there is none yet).
+    /// </summary>
+    public static PhotonPlayer AddPlayerForTest(string roomName, string nickName, Hashtable properties)
+    {
+        Room r = s_Rooms.FirstOrDefault(x => x.Name == roomName);
+        PhotonPlayer p = new PhotonPlayer(++s_LastPlayerId, nickName);
+        p.SetCustomProperties(properties);
+        if (r == null) s_Rooms.Add(r = new Room { Name = roomName, MaxPlayers = 6, Master = p });
+        r.Players.Add(p);
+        if (connected && room == null) Callback("OnReceivedRoomListUpdate");
+        return p;
+    }
+
+    /// <summary>Stand-in only: that player leaves its room; its objects go, the room's players are told.</summary>
+    public static void RemovePlayerForTest(PhotonPlayer p)
+    {
+        Room r = s_Rooms.First(x => x.Players.Contains(p));
+        Leave(r, p);
+        foreach (PhotonView v in s_Views.Values.Where(v => v.owner == p).ToArray()) UnityEngine.Object.Destroy(v.gameObject);
+        if (r == room) Callback("OnPhotonPlayerDisconnected", p);
+        else if (connected && room == null) Callback("OnReceivedRoomListUpdate");
+    }
+
+    /// <summary>Stand-in only (Instantiate for the local player): a prefab from Resources instantiated by that player.</summary>
+    public static GameObject InstantiateForTest(PhotonPlayer owner, string prefabName, Vector3 position, Quaternion rotation)
+    {
+        GameObject prefab = Resources.Load(prefabName) as GameObject;
+        if (prefab == null)
+        {
+            Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder (and not in a subfolder)");
+            return null;
+        }
+        GameObject go = UnityEngine.Object.Instantiate(prefab, position, rotation);
+        PhotonView view = go.GetComponent<PhotonView>();
+        view.owner = owner;
+        view.viewID = owner.ID * 1000 + ++s_LastViewId;
+        return go;
+    }
+
+    /// <summary>
+    /// Stand-in only: one OnPhotonSerializeView of the view's object: a local view writes (what is
+    /// returned), another player's view reads `received`.
+    /// </summary>
+    public static object[] SerializeForTest(int viewID, params object[] received)
+    {
+        PhotonView view = s_Views[viewID];
+        PhotonStream stream = new PhotonStream(view.isMine, received);
+        foreach (Component c in view.GetComponents<UnityEngine.MonoBehaviour>())
+            Engine.Call(c, "OnPhotonSerializeView", new object[] { stream, new PhotonMessageInfo { sender = view.owner, photonView = view } });
+        return stream.ToArray();
+    }
+
+    /// <summary>Stand-in only: an RPC that another player sent to the view of that id.</summary>
+    public static void RpcForTest(PhotonPlayer sender, int viewID, string method, params object[] args)
+    {
+        Deliver(s_Views[viewID], method, args, sender);
     }
 }

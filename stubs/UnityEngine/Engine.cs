@@ -435,6 +435,8 @@ namespace UnityEngine
             s_DestroyQueue.RemoveAll(d => d.Key.m_Destroyed);
             ActiveScene = name;
             s_SceneStart = s_Time;
+            // A load takes Unity longer than a physics step, so a loaded scene's first frame runs FixedUpdate.
+            s_FixedTime = Math.Min(s_FixedTime, s_Time - FixedDelta);
             s_Loaded = new List<Component>();
             try { builder(); }
             finally
@@ -663,6 +665,12 @@ namespace UnityEngine
                 foreach (object e in (IList)v) l.Add(Remap(e, map, depth + 1));
                 return l;
             }
+            if (v is IDictionary && t.IsGenericType) // a component's own table (an Animator's parameters): the clone's own copy
+            {
+                IDictionary d = (IDictionary)Activator.CreateInstance(t);
+                foreach (DictionaryEntry e in (IDictionary)v) d[e.Key] = Remap(e.Value, map, depth + 1);
+                return d;
+            }
             if (t.IsClass && t.IsSerializable && t != typeof(string) && t.Assembly != typeof(object).Assembly && depth < 4 && !(v is Delegate))
             {
                 object copy = RuntimeHelpers.GetUninitializedObject(t);
@@ -704,7 +712,7 @@ namespace UnityEngine
                     Message(b, message);
         }
 
-        /// <summary>One frame: Starts, FixedUpdate steps and physics, Update, coroutines, Invoke, LateUpdate, OnGUI, end of frame.</summary>
+        /// <summary>One frame: Starts, FixedUpdate steps (physics, then the objects destroyed in them go), Update, coroutines, Invoke, LateUpdate, OnGUI, end of frame.</summary>
         public static void Step()
         {
             if (RealTime)
@@ -740,6 +748,7 @@ namespace UnityEngine
                     Broadcast("FixedUpdate");
                     Physics.Step(FixedDelta);
                     ResumeCoroutines("fixed");
+                    RunDestroys(); // as Unity's delayed calls do in each fixed step, before the next one
                 }
                 finally { s_InFixed = false; s_Time = frameTime; }
             }

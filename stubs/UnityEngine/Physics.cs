@@ -1,7 +1,8 @@
 // Stand-in for Unity's physics, without a solver: a non-kinematic Rigidbody moves by its velocity
 // each FixedUpdate (forces and gravity change the velocity), CharacterController.Move moves the
 // transform over a flat ground at y = 0, colliders whose bounds start, go on or stop overlapping raise
-// OnTrigger*/OnCollision* on both objects, and Raycast hits collider bounds and the ground.
+// OnTrigger*/OnCollision* on both objects (a CharacterController, a kinematic body, collides only with
+// a non-kinematic Rigidbody), and Raycast hits collider bounds and the ground.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -306,6 +307,8 @@ namespace UnityEngine
             s_Pairs = now;
         }
 
+        static bool Dynamic(Collider c) { Rigidbody r = c.attachedRigidbody; return r != null && !r.isKinematic; }
+
         static long Key(Collider x, Collider y)
         {
             long a = x.GetInstanceID(), c = y.GetInstanceID();
@@ -315,7 +318,7 @@ namespace UnityEngine
         static void Contact(Collider x, Collider y, string phase)
         {
             bool trigger = x.isTrigger || y.isTrigger;
-            if (!trigger && (x is CharacterController || y is CharacterController)) return;
+            if (!trigger && (x is CharacterController || y is CharacterController) && !Dynamic(x) && !Dynamic(y)) return;
             Send(x, y, trigger, phase);
             if (x && y) Send(y, x, trigger, phase);
         }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's animation, audio, rendering and IMGUI types. Nothing is drawn or played:
-// they hold their data (Animator keeps its parameters and the current state, AudioSource.Play sets
-// isPlaying, GUI.Box records its text).
+// they hold their data (Animator keeps its parameters and the current state, which a trigger, Play or a
+// bool with a transition set sets; AudioSource.Play sets isPlaying, GUI.Box records its text).
 using System;
 using System.Collections.Generic;
 
@@ -22,6 +22,8 @@ namespace UnityEngine
 
         /// <summary>Stand-in only: the state that the host, Play or the last trigger set.</summary>
         public string currentState { get; set; } = "Idle";
+        /// <summary>Stand-in only: the controller's transitions, a bool parameter set true to the state it enters.</summary>
+        public readonly Dictionary<string, string> transitions = new Dictionary<string, string>();
         public float speed { get; set; } = 1f;
         public bool applyRootMotion { get; set; }
 
@@ -48,7 +50,7 @@ namespace UnityEngine
             return m_Params.TryGetValue(name, out v) && v is T ? (T)v : default(T);
         }
 
-        public void SetBool(string name, bool value) { m_Params[name] = value; }
+        public void SetBool(string name, bool value) { m_Params[name] = value; string s; if (value && transitions.TryGetValue(name, out s)) currentState = s; }
         public void SetBool(int id, bool value) { m_Params[Name(id)] = value; }
         public bool GetBool(string name) { return Get<bool>(name); }
         public bool GetBool(int id) { return Get<bool>(Name(id)); }

@@ -15,7 +15,7 @@ namespace Game.Tests
     public class RaceTests : GameTest
     {
         /// <summary>Loads a level as the menu does (levelType + levelDistance, the avatar, the saved sensor type).</summary>
-        static Niveau Level(string type, string distance, int strideType = 0, int avatar = 0)
+        internal static Niveau Level(string type, string distance, int strideType = 0, int avatar = 0)
         {
             PlayerPrefs.SetInt("strideType", strideType);
             Preferences.Instance.levelType = type;
@@ -26,14 +26,14 @@ namespace Game.Tests
             return Find<Niveau>("Parametres");
         }
 
-        static GameObject Player { get { return GameObject.FindWithTag("Player"); } }
-        static PlayerExtras Me { get { return Player.GetComponent<PlayerExtras>(); } }
+        internal static GameObject Player { get { return GameObject.FindWithTag("Player"); } }
+        internal static PlayerExtras Me { get { return Player.GetComponent<PlayerExtras>(); } }
         static ANT_Mobile_Stride_HR Device { get { return Player.GetComponent<ANT_Mobile_Stride_HR>(); } }
-        static MainMenuControl Menu { get { return Find<MainMenuControl>("Interface"); } }
-        static string Info { get { return Menu.inGameInfoText.text; } }
+        internal static MainMenuControl Menu { get { return Find<MainMenuControl>("Interface"); } }
+        internal static string Info { get { return Menu.inGameInfoText.text; } }
         static string Shown(string name) { return Find<Text>(name).text; }
         static bool Visible(GameObject panel) { return panel.GetComponent<Animator>().GetBool("Visible"); }
-        static void RunUntil(Func<bool> condition, float seconds) { Assert.True(Engine.RunUntil(condition, seconds), "timed out"); }
+        internal static void RunUntil(Func<bool> condition, float seconds) { Assert.True(Engine.RunUntil(condition, seconds), "timed out"); }
 
         [Fact]
         public void LevelStartPlacesTheChosenAvatarAndFiveRivals()
