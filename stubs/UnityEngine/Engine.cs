@@ -23,7 +23,7 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, double>> s_DestroyQueue = new List<KeyValuePair<Object, double>>();
         static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
         static readonly List<Action> s_ResetHooks = new List<Action>();
-        static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<Tuple<Type, string, int>, MethodInfo> s_Methods = new Dictionary<Tuple<Type, string, int>, MethodInfo>();
         static List<Component> s_Loaded;
         static string s_PendingScene;
         static int s_InFlight;
@@ -84,7 +84,8 @@ namespace UnityEngine
 
         internal static void Register(GameObject go) { if (!go.m_IsAsset) s_Objects.Add(go); }
 
-        internal static IEnumerable<GameObject> SceneObjects() { return s_Objects.Where(g => !g.m_Destroyed).ToArray(); }
+        // Read-only searches go through it as it stands; a caller that runs scripts over the result copies it first.
+        internal static IEnumerable<GameObject> SceneObjects() { return s_Objects.Where(g => !g.m_Destroyed); }
 
         /// <summary>Everything in the scene, inactive objects included (the host's `show` and the tests look through it).</summary>
         public static GameObject[] AllObjects() { return SceneObjects().ToArray(); }
@@ -189,7 +190,7 @@ namespace UnityEngine
 
         static MethodInfo FindMethod(Type type, string name, int argc)
         {
-            string key = type.FullName + "|" + name + "|" + argc;
+            Tuple<Type, string, int> key = Tuple.Create(type, name, argc);
             MethodInfo m;
             lock (s_Methods)
                 if (s_Methods.TryGetValue(key, out m)) return m;
@@ -394,7 +395,6 @@ namespace UnityEngine
                 s_Invokes.RemoveAll(i => i.Owner == (object)b);
                 s_Behaviours.Remove(b);
             }
-            Physics.Forget(c);
             c.m_Destroyed = true;
         }
 
@@ -708,7 +708,7 @@ namespace UnityEngine
         static void Broadcast(string message)
         {
             foreach (Behaviour b in s_Behaviours.ToArray())
-                if (b.m_Started && !b.m_Destroyed && b.isActiveAndEnabled && !b.gameObject.m_IsAsset && HasMethod(b, message, 0))
+                if (b.m_Started && !b.m_Destroyed && b.isActiveAndEnabled && !b.gameObject.m_IsAsset)
                     Message(b, message);
         }
 

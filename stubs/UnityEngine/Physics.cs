@@ -276,8 +276,6 @@ namespace UnityEngine
 
         static bool Moves(Collider c) { return c is CharacterController || c.attachedRigidbody != null; }
 
-        internal static void Forget(Component c) { }
-
         internal static void Step(float dt)
         {
             foreach (Rigidbody rb in Live<Rigidbody>().ToArray()) rb.Integrate(dt);
