@@ -305,6 +305,7 @@ private static int notifyVariable = Animator.StringToHash("Notify");
     /// </summary>
     public void switchPlayingModeForToggleCheckBox(){
         if (runningMenuSettings.isOn){
+            if (Preferences.Instance.ridingMode) settingsPanel.GetComponent<SettingsScript>().passerDeCyclingARunning();
             Preferences.Instance.ridingMode = false;
             PlayerPrefs.SetInt("playingMode", 0);
             iconePlayingMode.sprite = running;
@@ -313,6 +314,7 @@ private static int notifyVariable = Animator.StringToHash("Notify");
             GetComponent<NavigationMenuPrincipal>().majDistancesNiveau();
             GetComponent<NavigationMenuPrincipal>().majTxtNiveau();
         }else{
+            if (!Preferences.Instance.ridingMode) settingsPanel.GetComponent<SettingsScript>().passerDeRunningACycling();
             Preferences.Instance.ridingMode = true;
             PlayerPrefs.SetInt("playingMode", 1);
             iconePlayingMode.sprite = cycling;

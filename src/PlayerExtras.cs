@@ -179,6 +179,9 @@ public class PlayerExtras : Photon.PunBehaviour {
         // The race has started: the new racer's sensor must not start it again.
         ANT_Mobile_Stride_HR capteur = niveau.joueurLocal.GetComponent<ANT_Mobile_Stride_HR>();
         capteur.razDepartEffectue = capteur.ordreSynchroDepartEnvoye = true;
+        // MoveOnPath3.Start puts the racer on its lane's start; its first step moves it back here.
+        niveau.joueurLocal.GetComponent<MoveOnPath3>().respawnPoint = respawnPoint;
+        niveau.joueurLocal.GetComponent<MoveOnPath3>().respawn = true;
         player.pretACourir = false;
         niveau.joueurLocal.GetComponent<Health>().Dead();
         Destroy(gameObject);

@@ -270,6 +270,7 @@ public class StravaMailService : MonoBehaviour
 
     public void stravaEnCoursUpload()
 	{
+		resetStrava();
 		GetComponent<sauvegarderFIT>().EncodeMonitoringFile();
 
 		wantToQuitAfterStrava = true;

@@ -24,7 +24,16 @@ namespace Host
             if (line.Length == 0 || line.StartsWith("#")) return;
             string[] words = line.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
             string rest = words.Length > 1 ? words[1].Trim() : "";
-            switch (words[0])
+            try { Run(words[0], rest); }
+            catch (Exception e) when (e is FormatException || e is OverflowException || e is InvalidCastException || e is ArgumentException)
+            {
+                Console.WriteLine("? a value can't be read (" + e.Message + "). " + Usage);
+            }
+        }
+
+        static void Run(string command, string rest)
+        {
+            switch (command)
             {
                 case "call": Call(rest); break;
                 case "set": Set(rest); break;
@@ -42,7 +51,7 @@ namespace Host
                 case "show": Show(rest); return;
                 default: Console.WriteLine("? unknown command. " + Usage); return;
             }
-            PrintChanges(words[0] != "wait" && words[0] != "sensor");
+            PrintChanges(command != "wait" && command != "sensor");
         }
 
         static Dictionary<Component, string> s_Screen;

@@ -138,6 +138,7 @@ namespace Host
                 settingsScript.menuC = menu;
                 settingsScript.running = menu.runningMenuSettings = Make<Toggle>("Running", settings.transform);
                 settingsScript.cycling = menu.cyclingMenuSettings = Make<Toggle>("Cycling", settings.transform);
+                settingsScript.running.group = settingsScript.cycling.group = settings.AddComponent<ToggleGroup>();
                 settingsScript.strideTypeDropDown = settingsMenu.sensorTypeDropDown = Make<Dropdown>("SensorType", settings.transform);
                 settingsMenu.sensorPanel = Panel("SensorPage", settings.transform);
                 settingsMenu.hrflicPanel = Panel("HRFlicPage", settings.transform);

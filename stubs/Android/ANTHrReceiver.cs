@@ -109,6 +109,7 @@ namespace bike.tordalor.hrservice
         /// <summary>The resistance asked of the FE-C trainer (0..100).</summary>
         public static void setTrainerValue(float value)
         {
+            if (Mathf.RoundToInt(value) != Mathf.RoundToInt(LastTrainerValue)) Debug.Log("ANT+ trainer: resistance " + Mathf.RoundToInt(value) + " %");
             LastTrainerValue = value;
             s_TrainerValues.Add(value);
         }

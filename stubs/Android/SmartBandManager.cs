@@ -130,6 +130,7 @@ namespace com.tordalor.running.xiaomimiband
         /// <summary>The resistance asked of the FTMS bike (0..100).</summary>
         public static void setTrainerValue(float value)
         {
+            if (Mathf.RoundToInt(value) != Mathf.RoundToInt(LastTrainerValue)) Debug.Log("FTMS bike: resistance " + Mathf.RoundToInt(value) + " %");
             LastTrainerValue = value;
             s_TrainerValues.Add(value);
         }

@@ -198,10 +198,17 @@ namespace UnityEngine.UI
     {
         public class ToggleEvent : UnityEvent<bool> { }
         bool m_IsOn;
+        ToggleGroup m_Group;
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public ToggleGroup group { get; set; }
         public Graphic graphic { get; set; }
 
+        public ToggleGroup group
+        {
+            get { return m_Group; }
+            set { m_Group = value; if (value != null) value.toggles.Add(this); }
+        }
+
+        /// <summary>Turning on a toggle of a group turns the group's other toggles off.</summary>
         public bool isOn
         {
             get { return m_IsOn; }
@@ -209,6 +216,9 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 m_IsOn = value;
+                if (value && m_Group != null)
+                    foreach (Toggle other in m_Group.toggles)
+                        if (other != this && other.m_Group == m_Group) other.isOn = false;
                 onValueChanged.Invoke(value);
             }
         }
@@ -216,6 +226,7 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
+        internal readonly List<Toggle> toggles = new List<Toggle>();
         public bool allowSwitchOff { get; set; }
     }
 

@@ -189,6 +189,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J36_QuittingAfterTheFinishUploadsAgainThenLeaves()
+        {
+            LoggedIn(stravaToken: Store.IssueStravaToken().AccessToken);
+            Play.Level();
+            Play.Finish();
+            StravaMailService strava = Play.Me.GetComponent<StravaMailService>();
+            Play.RunUntil(() => strava.stravaDoneTraite, 5f);
+            Do("call Interface MainMenuControl.verifierSiEnregistrerStrava");
+            Play.RunUntil(() => Engine.ActiveScene == Host.Scenes.Menu, 10f);
+            Assert.Equal(2, Store.StravaUploads.Count);
+            NoScriptErrors();
+        }
+
+        [Fact]
         public void J37_LinkingStravaStoresTheTokenAndUploads()
         {
             LoggedIn();

@@ -81,7 +81,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J48_CastleEnemiesHurtTheRacerWhoRespawnsAtTheStart()
+        public void J48_CastleEnemiesHurtTheRacerWhoRespawnsAtItsPoint()
         {
             Do("sensor 3");
             Niveau n = Level("Castle", "100");
@@ -106,7 +106,10 @@ namespace Game.Tests
 
             GameObject before = Player;
             RunUntil(() => before == null, 10f);
-            Assert.InRange(X, 0f, 0.5f);
+            // Back at the point the boar set (the lane's curve catches up with it in a few steps, within a stride).
+            Run(0.2f);
+            Assert.InRange(X, h.respawnPoint.x - 3f, h.respawnPoint.x);
+            Assert.True(X > 0.25f * d);
             h = Player.GetComponent<Health>();
             Assert.True(h.currentHealth == 3 && h.invincibility && !Me.pretACourir);
             Assert.Equal(0.9f, Me.kSpeed, 3);
@@ -116,8 +119,9 @@ namespace Game.Tests
             Run(2.1f);
             Assert.True(Me.pretACourir);
             string time = Find<Text>("Temps").text;
+            float x = X;
             Run(1f);
-            Assert.True(X > 5f);
+            Assert.True(X > x);
             Assert.NotEqual(time, Find<Text>("Temps").text);
             Assert.True(n.ftemps_course > 20f);
             NoScriptErrors();

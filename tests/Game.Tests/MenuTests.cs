@@ -148,6 +148,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J5_TheSettingsCheckBoxesConvertTheFtpOnceAChange()
+        {
+            PlayerPrefs.SetInt("playingMode", 1);
+            Start();
+            SettingsScript settings = Find<SettingsScript>("Settings");
+            Assert.Equal(180f, float.Parse(settings.ftpTxt.text), 1);
+            Do("set Settings SettingsScript.running 1");
+            Assert.False(settings.cycling.isOn);
+            Call("MenuControl.switchPlayingModeForToggleCheckBox");
+            Call("MenuControl.switchPlayingModeForToggleCheckBox");
+            Assert.False(Prefs.ridingMode);
+            Assert.Equal(Preferences.powerToSpeed(180f), float.Parse(settings.ftpTxt.text), 2);
+            Do("call Settings SettingsScript.Sauvegarder");
+            Assert.Equal(0, PlayerPrefs.GetInt("playingMode", 1));
+            Assert.Equal(180f, PlayerPrefs.GetFloat("FTPValue", 0f), 0);
+            NoScriptErrors();
+        }
+
+        [Fact]
         public void J6_PlaySoloGoesThroughTheChecksToTheLevelLoad()
         {
             Start();
