@@ -153,7 +153,8 @@ public class ClientManager : MonoBehaviour
 		this.wantToCheckClientExist = true;
 		this.clientAlreadyExist= true;
 		
-		UnityWebRequest www =  UnityWebRequest.Get("http://clientservice.example/api/clients?mail=" + UnityWebRequest.EscapeURL(mailt) + "&pass="+UnityWebRequest.EscapeURL(passt));	
+		UnityWebRequest www =  UnityWebRequest.Get("https://clientservice.example/api/clients?mail=" + UnityWebRequest.EscapeURL(mailt));	
+		www.SetRequestHeader("Authorization", Preferences.authentificationBasic(mailt, passt));
 		
 		string passw = passLogInIF.text; 
 		passLogInIF.text = "";
@@ -188,7 +189,8 @@ public class ClientManager : MonoBehaviour
 				majPreferencesWithJson(monNode);
 				
 				PlayerPrefs.SetString("WindowsMail", mailt);
-				PlayerPrefs.SetString("WindowsPass", passt);
+				// le jeton de session, pas le mot de passe : la connexion automatique l'envoie à sa place
+				PlayerPrefs.SetString("WindowsPass", www.GetResponseHeader("Authorization"));
 				
 				Preferences.Instance.windowsClientLoggedIn = true;
 				GetComponent<MenuControl>().setClientGreenLed();
@@ -294,7 +296,7 @@ public class ClientManager : MonoBehaviour
 		byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(postData);
 
 		// On génère notre requète post avec cette json		
-		UnityWebRequest www =  UnityWebRequest.Put("http://clientservice.example/api/clients", postBytes);	
+		UnityWebRequest www =  UnityWebRequest.Put("https://clientservice.example/api/clients", postBytes);	
 		www.method = "POST";		
 		www.SetRequestHeader("Content-Type","application/json");     
 		

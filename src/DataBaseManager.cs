@@ -89,6 +89,7 @@ public class DataBaseManager : MonoBehaviour
             }
            
         }
+        www.Dispose();
     }
 
     public void startUploadWorkout()
@@ -182,6 +183,7 @@ public class DataBaseManager : MonoBehaviour
             }
             
         }
+        www.Dispose();
         workoutUploadTraite = false;
     }
 

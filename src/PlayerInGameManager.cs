@@ -124,7 +124,7 @@ public class PlayerInGameManager : MonoBehaviour
         byte[] bytes_encrypted = Encoding.UTF8.GetBytes(post_data_encrypted);
 
 
-        UnityWebRequest www = UnityWebRequest.Put("http://tordalor.fr/api/users", bytes_encrypted);
+        UnityWebRequest www = UnityWebRequest.Put("https://tordalor.fr/api/users", bytes_encrypted);
         www.method = "PUT";
         www.SetRequestHeader("Content-Type", "application/json");
         www.SetRequestHeader("Authorization", Preferences.Instance.tordalorUserToken);
@@ -234,12 +234,14 @@ public class PlayerInGameManager : MonoBehaviour
             if (monNode["strava_upload_active"].AsBool)
             {
                 PlayerPrefs.SetInt("stravaAuto", 1);
-                GameObject.FindGameObjectWithTag("Player").GetComponent<StravaMailService>().strava = true;
+                if (GameObject.FindGameObjectWithTag("Player") != null)
+                    GameObject.FindGameObjectWithTag("Player").GetComponent<StravaMailService>().strava = true;
             }
             else
             {
                 PlayerPrefs.SetInt("stravaAuto", 0);
-                GameObject.FindGameObjectWithTag("Player").GetComponent<StravaMailService>().strava = false;
+                if (GameObject.FindGameObjectWithTag("Player") != null)
+                    GameObject.FindGameObjectWithTag("Player").GetComponent<StravaMailService>().strava = false;
 
             }
         }
@@ -253,18 +255,21 @@ public class PlayerInGameManager : MonoBehaviour
             if (monNode["send_f_i_t_per_mail"].AsBool)
             {
                 PlayerPrefs.SetInt("mailAuto", 1);
-                GameObject.FindGameObjectWithTag("Player").GetComponent<StravaMailService>().mail = true;
+                if (GameObject.FindGameObjectWithTag("Player") != null)
+                    GameObject.FindGameObjectWithTag("Player").GetComponent<StravaMailService>().mail = true;
             }
             else
             {
                 PlayerPrefs.SetInt("mailAuto", 0);
-                GameObject.FindGameObjectWithTag("Player").GetComponent<StravaMailService>().mail = false;
+                if (GameObject.FindGameObjectWithTag("Player") != null)
+                    GameObject.FindGameObjectWithTag("Player").GetComponent<StravaMailService>().mail = false;
 
             }
         }
         else {
             PlayerPrefs.SetInt("mailAuto", 0);
-            GameObject.FindGameObjectWithTag("Player").GetComponent<StravaMailService>().mail = false;
+            if (GameObject.FindGameObjectWithTag("Player") != null)
+                GameObject.FindGameObjectWithTag("Player").GetComponent<StravaMailService>().mail = false;
         }
 
         if (monNode["nb_gems"] != null)
@@ -285,7 +290,8 @@ public class PlayerInGameManager : MonoBehaviour
         wantToCheckUserExist = true;
         userAlreadyExist = true;
 
-        UnityWebRequest www = UnityWebRequest.Get("http://tordalor.fr/api/users?pseudo=" + UnityWebRequest.EscapeURL(pseudoLogInIF.text) + "&pass=" + UnityWebRequest.EscapeURL(passLogInIF.text));
+        UnityWebRequest www = UnityWebRequest.Get("https://tordalor.fr/api/users?pseudo=" + UnityWebRequest.EscapeURL(pseudoLogInIF.text));
+        www.SetRequestHeader("Authorization", Preferences.authentificationBasic(pseudoLogInIF.text, passLogInIF.text));
         passLogInIF.text = string.Empty;
         www.SetRequestHeader("Content-Type", "application/json");
         yield return www.SendWebRequest();
@@ -334,7 +340,8 @@ public class PlayerInGameManager : MonoBehaviour
     {
         wantToCheckUserLogin = true;
 
-        UnityWebRequest www = UnityWebRequest.Get("http://tordalor.fr/api/users?pseudo="+pseudo+"&pass="+pass);
+        UnityWebRequest www = UnityWebRequest.Get("https://tordalor.fr/api/users?pseudo=" + UnityWebRequest.EscapeURL(pseudo));
+        www.SetRequestHeader("Authorization", Preferences.authentificationBasic(pseudo, pass));
         www.SetRequestHeader("Content-Type", "application/json");
         yield return www.SendWebRequest();
         GetComponent<MainMenuControl>().afficherInGameInfo(www.downloadHandler.text);
@@ -380,7 +387,7 @@ public class PlayerInGameManager : MonoBehaviour
         byte[] bytes = Encoding.UTF8.GetBytes(post_data);
 
 
-        UnityWebRequest www = UnityWebRequest.Put("http://tordalor.fr/api/users", bytes);
+        UnityWebRequest www = UnityWebRequest.Put("https://tordalor.fr/api/users", bytes);
         www.method = "POST";
         www.SetRequestHeader("Content-Type", "application/json");
         yield return www.SendWebRequest();

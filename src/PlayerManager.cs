@@ -145,7 +145,7 @@ public class PlayerManager : MonoBehaviour
         string post_data_encrypted = JsonUtility.ToJson(monNodeEncrypted);
         byte[] bytes_encrypted = System.Text.Encoding.UTF8.GetBytes(post_data_encrypted);
 
-        var www = UnityWebRequest.Put("http://players.example/api/users", bytes_encrypted);
+        var www = UnityWebRequest.Put("https://players.example/api/users", bytes_encrypted);
         www.method = "PUT";
         www.SetRequestHeader("Content-Type", "application/json");
         www.SetRequestHeader("Authorization", Preferences.Instance.tordalorUserToken);
@@ -213,7 +213,7 @@ public class PlayerManager : MonoBehaviour
 		string post_data_encrypted = JsonUtility.ToJson(monNodeEncrypted);
 		byte[] bytes_encrypted = System.Text.Encoding.UTF8.GetBytes(post_data_encrypted);
 
-		var www = UnityWebRequest.Put("http://players.example/api/users", bytes_encrypted);
+		var www = UnityWebRequest.Put("https://players.example/api/users", bytes_encrypted);
 		www.method = "PUT";
 		www.SetRequestHeader("Content-Type", "application/json");
 		www.SetRequestHeader("Authorization",Preferences.Instance.tordalorUserToken);
@@ -348,7 +348,8 @@ public class PlayerManager : MonoBehaviour
 				PlayerPrefs.SetInt("PlayerAutoLogin", 1);
 				Debug.Log("Set autologin player on");
 				PlayerPrefs.SetString("PlayerDefaultPseudo", pseudoLogInIF.text);
-				PlayerPrefs.SetString("PlayerDefaultPass", passLogInIF.text);
+				// le jeton de session remplace le mot de passe une fois connecté (logIn)
+				PlayerPrefs.SetString("PlayerDefaultPass", string.Empty);
 			}
 		}
 		else
@@ -362,7 +363,8 @@ public class PlayerManager : MonoBehaviour
 	{
 		wantToCheckUserExist = true;
 		userAlreadyExist = true;
-		var www = UnityWebRequest.Get("http://players.example/api/users?pseudo=" + UnityWebRequest.EscapeURL(pseudoPlayer) + "&pass=" + UnityWebRequest.EscapeURL(passwordPlayer));
+		var www = UnityWebRequest.Get("https://players.example/api/users?pseudo=" + UnityWebRequest.EscapeURL(pseudoPlayer));
+		www.SetRequestHeader("Authorization", Preferences.authentificationBasic(pseudoPlayer, passwordPlayer));
 		www.SetRequestHeader("Content-Type", "application/json");
 		yield return www.SendWebRequest();
 
@@ -412,6 +414,10 @@ public class PlayerManager : MonoBehaviour
 				Preferences.Instance.userLoggedIn = true;
 				this.GetComponent<MenuControl>().setUserGreenLed();
 				Preferences.Instance.tordalorUserToken = www.GetResponseHeader("Authorization");
+				if (PlayerPrefs.GetInt("PlayerAutoLogin", 0) == 1 && PlayerPrefs.GetString("PlayerDefaultPseudo") == pseudoPlayer)
+				{
+					PlayerPrefs.SetString("PlayerDefaultPass", Preferences.Instance.tordalorUserToken);
+				}
 				this.GetComponent<MenuControl>().afficheInfo("User " + (string)monNode["pseudo"] + " connected",2.0f);
 				majPlayerWithJSON(monNode);
                 if (Preferences.Instance.playerUpdatedAndroid == false)
@@ -432,7 +438,8 @@ public class PlayerManager : MonoBehaviour
 	public IEnumerator checkUserAccount(string pseudo, string pass)
 	{
 		wantToCheckUserLogin = true;
-		var www = UnityWebRequest.Get("http://players.example/api/users?pseudo=" + pseudo + "&pass=" + pass);
+		var www = UnityWebRequest.Get("https://players.example/api/users?pseudo=" + UnityWebRequest.EscapeURL(pseudo));
+		www.SetRequestHeader("Authorization", Preferences.authentificationBasic(pseudo, pass));
 		www.SetRequestHeader("Content-Type", "application/json");
 		yield return www.SendWebRequest();
 
@@ -506,7 +513,7 @@ public class PlayerManager : MonoBehaviour
 		string postData = JsonUtility.ToJson(monNode);
 		byte[] bytes = System.Text.Encoding.UTF8.GetBytes(postData);
 
-		var www = UnityWebRequest.Put("http://players.example/api/users", bytes);
+		var www = UnityWebRequest.Put("https://players.example/api/users", bytes);
 		www.method = "POST";
 		www.SetRequestHeader ("Content-Type", "application/json");
 		yield return www.SendWebRequest();

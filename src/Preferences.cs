@@ -272,6 +272,15 @@ public class Preferences
 
     }
 
+    /// <summary>
+    /// The Authorization header of a log-in: the identifier and the password (or the session token
+    /// that an auto log-in keeps in its place) in an HTTP Basic header, not in the URL.
+    /// </summary>
+    public static string authentificationBasic(string identifiant, string secret)
+    {
+        return "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(identifiant + ":" + secret));
+    }
+
     public static String selectedPlayerToNom(int selectedPlayer)
     {
         String s = "";

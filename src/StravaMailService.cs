@@ -130,9 +130,9 @@ public class StravaMailService : MonoBehaviour
 
 	IEnumerator GetStravaCode()
 	{
-		// The TimeSpan is only decremented in GetCodeFromLocalHost and never stops the wait; the
-		// listener blocks until the browser redirect arrives.
-		string code = GetCodeFromLocalHost(new TimeSpan(500));
+		// The listener waits for the browser redirect at most this long in all, so a browser closed
+		// without answering does not hold the game for good.
+		string code = GetCodeFromLocalHost(new TimeSpan(0, 0, 500));
 		Debug.Log("Code : " + code);
 		if(code != null)
 		{
@@ -189,7 +189,8 @@ public class StravaMailService : MonoBehaviour
 
 	/// <summary>
 	/// Opens the browser on the authorization page and waits on a local listener at port 8081 for
-	/// the redirect that carries the code. Returns null if the redirect has no code.
+	/// the redirect that carries the code. Returns null if the redirect has no code or none comes
+	/// before the timeout.
 	/// </summary>
 	private string GetCodeFromLocalHost(TimeSpan timeout)
 	{
@@ -211,7 +212,13 @@ public class StravaMailService : MonoBehaviour
 				while (true)
 				{
 					DateTime timeBeforeContext = System.DateTime.Now;
-					HttpListenerContext context = httpListener.GetContext(); //blocks until the redirect to localhost:8081 redirects
+					System.Threading.Tasks.Task<HttpListenerContext> attente = httpListener.GetContextAsync();
+					if (timeout <= TimeSpan.Zero || !attente.Wait(timeout)) //blocks until the redirect to localhost:8081 redirects, or the timeout
+					{
+						authCode = null;
+						break;
+					}
+					HttpListenerContext context = attente.Result;
 					TimeSpan timeAfterContext = System.DateTime.Now.Subtract(timeBeforeContext);
 					timeout = timeout.Subtract(timeAfterContext);
 
@@ -362,17 +369,18 @@ public class StravaMailService : MonoBehaviour
 		// polling.
 		timeSinceLastPoll = 0;
 		totalTimeSinceUpdate = 0;
+		uploadID = string.Empty;
 		uploadEnCours = true;
 		yield return www.SendWebRequest();
         Debug.Log("1");
 
-        if (www.isNetworkError)
+        if (www.isNetworkError || www.isHttpError)
         {
             Debug.Log(www.error);
 			GameObject.Find("Interface").GetComponent<MainMenuControl>().afficherInGameInfo("Error with Strava upload", 3);
             uploadEnCours = false;
-            // On a network error stravaDone is still set, so the end-of-game flow goes on instead
-            // of waiting.
+            // On a network error or a refused upload stravaDone is still set, so the end-of-game
+            // flow goes on instead of waiting.
             StartCoroutine(setStravaDoneIn2Sec());
         }
 		else
@@ -389,9 +397,11 @@ public class StravaMailService : MonoBehaviour
         // If there are errors in the certificate chain, look at each error to determine the cause.
         if (sslPolicyErrors != SslPolicyErrors.None)
         {
-            // Any chain error other than unknown revocation status makes the chain be rebuilt with
-            // online revocation checks over the whole chain, a one minute fetch timeout; one
+            // A name mismatch or a missing certificate is refused (the chain status says nothing of
+            // them). Any chain error other than unknown revocation status makes the chain be rebuilt
+            // with online revocation checks over the whole chain, a one minute fetch timeout; one
             // failed rebuild rejects the certificate.
+            isOk = sslPolicyErrors == SslPolicyErrors.RemoteCertificateChainErrors;
             for (int i = 0; i < chain.ChainStatus.Length; i++)
             {
                 if (chain.ChainStatus[i].Status == X509ChainStatusFlags.RevocationStatusUnknown)
@@ -571,11 +581,16 @@ public class StravaMailService : MonoBehaviour
     /// </summary>
     public void sendEmail()
     {
-
+        // PlayerPrefs and Application can only be read on the main thread.
+        adresseMail = PlayerPrefs.GetString("mailAdress");
+        dossierFichier = Application.persistentDataPath;
         Thread UploadJob = new Thread(sendMailCoroutine);
         UploadJob.IsBackground = true;
         UploadJob.Start();
     }
+
+	string adresseMail;
+	string dossierFichier;
 
 	void sendMailCoroutine()
 	{
@@ -587,7 +602,7 @@ public class StravaMailService : MonoBehaviour
 
 		try
 		{
-			receiver = PlayerPrefs.GetString("mailAdress");
+			receiver = adresseMail;
 		}
 		catch
 		{
@@ -601,7 +616,7 @@ public class StravaMailService : MonoBehaviour
 			mail.To.Add(receiver);
 		mail.Subject = "Your Arcade Fitness Workout " + DateTime.Now.ToString("dd/MM/yyyy");
 		mail.Body = "Here is your today's workout, thanks for using Arcade Fitness !";
-		AddAttachments (mail, Application.persistentDataPath + "/Activity1.fit");
+		AddAttachments (mail, dossierFichier + "/Activity1.fit");
 
 		SmtpClient smtpServer = new SmtpClient();
 
@@ -617,9 +632,17 @@ public class StravaMailService : MonoBehaviour
 		{ return sslPolicyErrors == SslPolicyErrors.None; };
 
 
-		if (!receiver.Equals(string.Empty))
-			smtpServer.Send(mail);
-		Debug.Log("success");
+		try
+		{
+			if (!receiver.Equals(string.Empty))
+				smtpServer.Send(mail);
+			Debug.Log("success");
+		}
+		catch (Exception e)
+		{
+			// Mail server unreachable or refusing: logged, and the end of the game goes on.
+			Debug.Log("Mail not sent: " + e.Message);
+		}
 		mailDone = true;
 
 	}

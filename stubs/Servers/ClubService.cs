@@ -40,19 +40,19 @@ internal static class ClubService
         }
     }
 
-    // GET /api/clients?mail=M&pass=W: the club's record (with the licence fields) and the token in the
-    // Authorization header.
+    // GET /api/clients?mail=M with "Authorization: Basic M:W" (the password W, or a token of the club's that an
+    // auto log-in kept): the club's record (with the licence fields) and a new token in the Authorization header.
     static IResult LogIn(HttpRequest req, HttpResponse resp)
     {
         string mail = ((string)req.Query["mail"] ?? "").Trim();
-        string pass = (string)req.Query["pass"] ?? "";
+        string pass = Http.BasicSecret(req) ?? "";
         if (mail.Length == 0) return Http.Message(400, "Mail is required");
         if (pass.Length == 0) return Http.Message(400, "Password is required");
         lock (Store.Gate)
         {
             Store.ClubData c = Store.FindClubData(mail);
             if (c == null) return Http.Message(404, "Unknown client");
-            if (c.Password != pass) return Http.Message(401, "Wrong password");
+            if (c.Password != pass && Store.ClubByToken(pass) != c) return Http.Message(401, "Wrong password");
             resp.Headers["Authorization"] = Store.NewClubToken(c);
             return Http.Json(200, Store.PublicClub(c));
         }

@@ -76,12 +76,13 @@ internal static class GameServer
     }
 
     // GET /api/users?pseudo=P             : look-up; {"id","pseudo"} or 404 "Unknown user".
-    // GET /api/users?pseudo=P&pass=W      : log-in; the player's record, and the token in the Authorization header.
+    // GET /api/users?pseudo=P with "Authorization: Basic P:W": log-in with the password W, or with a token of P's
+    //                                       that an auto log-in kept; the player's record, and a new token in the Authorization header.
     static IResult GetUser(HttpRequest req, HttpResponse resp)
     {
         string pseudo = ((string)req.Query["pseudo"] ?? "").Trim();
-        bool logIn = req.Query.ContainsKey("pass");
-        string pass = (string)req.Query["pass"] ?? "";
+        string pass = Http.BasicSecret(req);
+        bool logIn = pass != null;
         if (pseudo.Length == 0) return Http.Message(400, "Pseudo is required");
         if (logIn && pass.Length == 0) return Http.Message(400, "Password is required");
         lock (Store.Gate)
@@ -89,7 +90,7 @@ internal static class GameServer
             Store.UserData u = Store.FindUserData(pseudo);
             if (u == null) return Http.Message(404, "Unknown user");
             if (!logIn) return Http.Json(200, new JsonObject { ["id"] = u.Id, ["pseudo"] = u.Pseudo });
-            if (u.Password != pass) return Http.Message(401, "Wrong password");
+            if (u.Password != pass && Store.UserByToken(pass) != u) return Http.Message(401, "Wrong password");
             resp.Headers["Authorization"] = Store.NewUserToken(u);
             return Http.Json(200, Store.PublicUser(u));
         }

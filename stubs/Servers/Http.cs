@@ -14,6 +14,20 @@ internal static class Http
         return await r.ReadToEndAsync();
     }
 
+    /// <summary>The password of an "Authorization: Basic id:password" header (the log-ins); null without one.</summary>
+    internal static string BasicSecret(HttpRequest req)
+    {
+        string h = ((string)req.Headers.Authorization ?? "").Trim();
+        if (!h.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase)) return null;
+        try
+        {
+            string pair = Encoding.UTF8.GetString(Convert.FromBase64String(h.Substring(6).Trim()));
+            int colon = pair.IndexOf(':');
+            return colon < 0 ? null : pair.Substring(colon + 1);
+        }
+        catch (FormatException) { return null; }
+    }
+
     internal static JsonObject ParseObject(string text)
     {
         try { return JsonNode.Parse(text) as JsonObject; }

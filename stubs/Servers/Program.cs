@@ -168,6 +168,19 @@ public static class Program
             await next();
             if (Verbose) Console.WriteLine($"servers: {ctx.Request.Method} {ctx.Request.Scheme}://{ctx.Request.Host}{ctx.Request.Path}{ctx.Request.QueryString} -> {ctx.Response.StatusCode}");
         });
+        // The game's server and the club service take passwords and tokens over HTTPS only, and never in a URL
+        // (where logs and proxies keep them): such a request in clear, or a "pass" in the query, is refused.
+        app.Use(async (ctx, next) =>
+        {
+            HttpRequest r = ctx.Request;
+            bool inClear = !r.IsHttps && (r.Headers.ContainsKey("Authorization") || r.Method != "GET");
+            if (r.Path.StartsWithSegments("/api") && r.Host.Host != "www.strava.com" && (inClear || r.Query.ContainsKey("pass")))
+            {
+                await Http.Message(403, "Passwords and tokens go over HTTPS, in the Authorization header").ExecuteAsync(ctx);
+                return;
+            }
+            await next();
+        });
         GameServer.Map(app);
         ClubService.Map(app);
         StravaServer.Map(app);

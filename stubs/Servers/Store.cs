@@ -421,6 +421,9 @@ public static class Store
         return t;
     }
 
+    internal static ClubData ClubByToken(string token) =>
+        token != null && s_clubTokens.TryGetValue(token, out int id) ? s_clubs.FirstOrDefault(c => c.Id == id) : null;
+
     /// <summary>Under Gate.</summary>
     internal static JsonObject PublicClub(ClubData c)
     {

@@ -162,12 +162,22 @@ namespace Game.Tests
         {
             Store.AddUser("bob", "s3cret");
             Store.SetUserFields("bob", new JsonObject { ["ftp"] = 250 });
-            PlayerPrefs.SetInt("PlayerAutoLogin", 1);
-            PlayerPrefs.SetString("PlayerDefaultPseudo", "bob");
-            PlayerPrefs.SetString("PlayerDefaultPass", "s3cret");
+            Play.StartMenu();
+            Do("set Interface PlayerManager.autoLoginT true");
+            Do("set Interface PlayerManager.pseudoLogInIF bob");
+            Do("set Interface PlayerManager.passLogInIF s3cret");
+            Do("call Interface PlayerManager.saveAutoLogin");
+            Run(0.5f);
+            Assert.True(Prefs.userLoggedIn);
+            // The device keeps the session's token for the next start, not the password.
+            Assert.Equal(Store.FindUser("bob").Tokens.Last(), PlayerPrefs.GetString("PlayerDefaultPass"));
+
+            Prefs.userLoggedIn = false;
+            PlayerPrefs.SetFloat("FTPValue", 100f);
             Play.StartMenu();
             Assert.True(Prefs.userLoggedIn);
             Assert.Equal(250f, PlayerPrefs.GetFloat("FTPValue"));
+            Assert.Equal(Store.FindUser("bob").Tokens.Last(), PlayerPrefs.GetString("PlayerDefaultPass"));
             NoScriptErrors();
         }
 
@@ -213,6 +223,8 @@ namespace Game.Tests
             Assert.Same(Play.Menu.greenLed, Play.Menu.clientLed.GetComponent<Image>().sprite);
             Assert.False(Prefs.licencePurchased || Prefs.bullUnlocked || Prefs.proVersion || Prefs.abonnementMultiplayerEnCours);
             Assert.Equal(1, PlayerPrefs.GetInt("WindowsAutoLogin"));
+            // Kept for the auto log-in: the session's token, not the password.
+            Assert.Equal(Store.FindClub("club@example.org").Tokens.Last(), PlayerPrefs.GetString("WindowsPass"));
             Assert.True(Play.Shown(Play.Menu.proLogInPanel));
             NoScriptErrors();
         }
@@ -228,6 +240,8 @@ namespace Game.Tests
             Assert.True(Prefs.windowsClientLoggedIn);
             Assert.Equal("Fit Club", Prefs.tordalorClientCompany);
             Assert.False(Prefs.licencePurchased || Prefs.proVersion);
+            // A password kept by an earlier version still logs in, and the token takes its place.
+            Assert.Equal(Store.FindClub("club@example.org").Tokens.Last(), PlayerPrefs.GetString("WindowsPass"));
 
             // The second log-in script of the menu, refused.
             Do("call Interface ClientManager.wantToLogout");

@@ -150,6 +150,14 @@ namespace Game.Tests
             Assert.Equal(File.ReadAllBytes(FitPath), m.Attachments.Single().Content);
             Play.RunUntil(() => Play.InGame.temoinFinJeu.mailSend, 1f);
             Assert.Empty(Store.StravaUploads);
+
+            // Replayed with a mail server that refuses the game's account: no mail, and the mail step still ends.
+            Store.SetMailAccount(Store.DefaultMailUser, "changed");
+            Do("call Interface MainMenuControl.replayLocalGame");
+            Play.Finish();
+            StravaMailService ssm = Play.Me.GetComponent<StravaMailService>();
+            Assert.True(Store.WaitUntilAsync(() => ssm.mailDone, TimeSpan.FromSeconds(20)).Result, "the mail step never ended");
+            Assert.Single(Store.Mails);
             NoScriptErrors();
         }
 
@@ -224,7 +232,7 @@ namespace Game.Tests
             LoggedIn(sendMail: true, stravaToken: "revoked");
             Play.Level();
             Play.Finish();
-            Play.RunUntil(() => Info.StartsWith("Strava upload 30s timeout"), 35f);
+            Play.RunUntil(() => Info == "Error with Strava upload", 5f);
             Assert.True(Play.InGame.temoinFinJeu.mailSend);
             Assert.Empty(Store.Mails);
             Assert.Empty(Store.StravaUploads);
