@@ -81,12 +81,13 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
 
     public void playWithoutSensor()
     {
+        // Releases any plugin objects, so no sensor value overwrites the fixed speed afterwards.
+        // It runs before strideType becomes 11, so shutDownDevice still stops the device in use.
+        shutDownDevice();
         strideType = 11;
         strideConnected = true;
         // Speed is in metres per second; 2.777 m/s shows as 10.0 km/h in Update.
         valeurSpeed = 2.777f;
-        // Releases any plugin objects, so no sensor value overwrites the fixed speed afterwards.
-        shutDownDevice();
     }
     public void setTrainerResistanceValue(float f)
     {

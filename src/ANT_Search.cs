@@ -33,6 +33,9 @@ public class ANT_Search : MonoBehaviour
     int HRTrouve = 0;
     public long garminId = 0;
     public int strideType;
+    // The type whose Java manager initialisation loaded: FixedUpdate reads that manager's flags,
+    // even after a handler has changed strideType without loading another one.
+    int typeInitialise = -1;
     public Dropdown dropdownmenu;
     public InputField strideIdInput;
     
@@ -67,10 +70,11 @@ public class ANT_Search : MonoBehaviour
     /// <summary>
     /// Rebuilds the Java manager for the current strideType each time it is called, replacing the
     /// previous references without disposing them. An unlisted strideType leaves every reference
-    /// unchanged.
+    /// unchanged, and FixedUpdate then reads none.
     /// </summary>
     public void initialisation()
     {
+        this.typeInitialise = this.strideType;
         // The using scope covers only the next statement, so the UnityPlayer class handle is
         // released right after the activity is read.
         using (AndroidJavaClass playerClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
@@ -408,16 +412,16 @@ public class ANT_Search : MonoBehaviour
     }
 
     /// <summary>
-    /// Polls the Java static flags every physics step. A found device is copied into the UI and
-    /// saved through the matching enregistre call. Focus then moves to the default control for
-    /// sensor or HR.
+    /// Polls the Java static flags of the manager that initialisation loaded every physics step. A
+    /// found device is copied into the UI and saved through the matching enregistre call. Focus
+    /// then moves to the default control for sensor or HR.
     /// </summary>
     void FixedUpdate()
     {
         //Enregistrement caractéristiques du stride ou band bluetooth
         if (this.jcReceveur != null && this.receveur != null)
         {
-            switch (this.strideType)
+            switch (this.typeInitialise)
             {
                 case 7:
                     if (this.jcReceveur.GetStatic<int>("bandTrouve") > 0)

@@ -108,7 +108,7 @@ public class FlicSearch : MonoBehaviour
             buttonIdLocal = String.Empty;
         }
 
-        if (jcReceveur != null && !idButton.Equals(String.Empty))
+        if (jcReceveur != null && !buttonIdLocal.Equals(String.Empty))
         {
             jcReceveur.CallStatic("connectToBoutonAvecAdresse", buttonIdLocal);
         }

@@ -1627,8 +1627,8 @@ private static int notifyVariable = Animator.StringToHash("Notify");
     }
     /// <summary>
     /// Sets the multiplayer intent after the rooms panel closes, because closing that panel clears
-    /// the intent. The selection panel is toggled directly here, so isShowingSelectionPanel is not
-    /// updated.
+    /// the intent. The selection panel is toggled directly here, past the gates of
+    /// ToggleSelectionPanel, and isShowingSelectionPanel follows it.
     /// </summary>
     public void createNewMultiplayerRoom() {
         if (RetainedUserPicksScript.Instance.multiplayerGame)
@@ -1637,6 +1637,7 @@ private static int notifyVariable = Animator.StringToHash("Notify");
             Debug.Log("multiplayer not retained");
         hideMultiplayerRoomsPanel();
         GetComponent<NavigationMenuPrincipal>().wantToPlayMultiplayer = true;
+        isShowingSelectionPanel = !isShowingSelectionPanel;
         TogglePanel(selectionPanel.GetComponent<Animator>());
         if (GetComponent<NavigationMenuPrincipal>() != null) {
             GetComponent<NavigationMenuPrincipal>().selectTrack();
@@ -1895,6 +1896,9 @@ private static int notifyVariable = Animator.StringToHash("Notify");
     /// </summary>
     public bool backToMenu() {
         bool ret = false;
+        // Closing settings may open the resistance range question; only a question that was
+        // already open when escape was pressed is closed below.
+        bool askForResistanceRangeOuvert = isShowingAskForResistanceRange;
         if (isShowingUserPanel) {
             hidePlayerSelectorPanel();
             ret = true;
@@ -2033,7 +2037,7 @@ private static int notifyVariable = Animator.StringToHash("Notify");
             hideToggleGoogleImpossiblePanel();
             ret = true;
         }
-        if (isShowingAskForResistanceRange) {
+        if (askForResistanceRangeOuvert) {
             hideToggleAskForResistanceRange();
             ret = true;
         }

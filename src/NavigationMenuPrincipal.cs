@@ -1000,6 +1000,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 				compteur += Time.deltaTime;
 				if ( compteur > 0.2f ) {
 					UnityEngine.SceneManagement.SceneManager.LoadScene( niveauACharger );
+					demarrerJeu = false;
 				}
 			}
 		}

@@ -218,6 +218,22 @@ public class SensorManager : MonoBehaviour
                         receveur.Call("demarrerHR");
                     }
                     break;
+                case 9:
+                    this.jcReceveur = new AndroidJavaClass("com.tordalor.running.xiaomimiband.SmartBandManager");
+                    this.jcReceveur.CallStatic("createInstance", 9, this.btleFTMSBike);
+                    receveur = this.jcReceveur.GetStatic<AndroidJavaObject>("instance");
+                    receveur.Call("setContext", playerActivityContext);
+                    this.jcReceveur.CallStatic("resetDst");
+                    receveur.Call("startBandService");
+                    break;
+                case 10:
+                    this.jcReceveur = new AndroidJavaClass("com.tordalor.running.xiaomimiband.SmartBandManager");
+                    this.jcReceveur.CallStatic("createInstance", 10, this.btleFTMSTreadmill);
+                    receveur = this.jcReceveur.GetStatic<AndroidJavaObject>("instance");
+                    receveur.Call("setContext", playerActivityContext);
+                    this.jcReceveur.CallStatic("resetDst");
+                    receveur.Call("startBandService");
+                    break;
             }
         }
     }
@@ -359,6 +375,9 @@ public class SensorManager : MonoBehaviour
                 case 9:
                     jcReceveur.CallStatic("stopBandService");
                     break;
+                case 10:
+                    jcReceveur.CallStatic("stopBandService");
+                    break;
             }
         }
 
@@ -433,40 +452,44 @@ public class SensorManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Calls stop on receveur with no null check, then disconnects, so it expects a receiver to be
-    /// active.
+    /// Stops the active plugin as deconnexion does (band types through the class, the others
+    /// through the instance), then disconnects. After a scan that timed out the plugin is already
+    /// released, so there is nothing to stop.
     /// </summary>
     public void stopSearchSensor()
     {
         Preferences.Instance.multiplayerSensorStatus = 1;
         if (GameObject.Find("Interface").GetComponent<MenuControl>() != null) GameObject.Find("Interface").GetComponent<MenuControl>().majSensorCheckInfo();
-        switch (this.strideType)
+        if (jcReceveur != null && receveur != null)
         {
-            case 1:
-                receveur.Call("stopBandService"); break;
-            case 2:
-                receveur.Call("stopBandService"); break;
-            case 0:
-                receveur.Call("stopperHR");
-                receveur.Call("stopperStride"); break;
-            case 3:
-                receveur.Call("stopBandService"); break;
-            case 4:
-                receveur.Call("stopBandService"); break;
-            case 5:
-                receveur.Call("stopperHR");
-                receveur.Call("stopperStride"); break;
-            case 6:
-                receveur.Call("stopBandService"); break;
-            case 7:
-                receveur.Call("stopBandService"); break;
-            case 8:
-                receveur.Call("stopperHR");
-                receveur.Call("stopperStride"); break;
-            case 9:
-                receveur.Call("stopBandService"); break;
-            case 10:
-                receveur.Call("stopBandService"); break;
+            switch (this.strideType)
+            {
+                case 1:
+                    jcReceveur.CallStatic("stopBandService"); break;
+                case 2:
+                    jcReceveur.CallStatic("stopBandService"); break;
+                case 0:
+                    receveur.Call("stopperHR");
+                    receveur.Call("stopperStride"); break;
+                case 3:
+                    receveur.Call("stopBandService"); break;
+                case 4:
+                    jcReceveur.CallStatic("stopBandService"); break;
+                case 5:
+                    receveur.Call("stopperHR");
+                    receveur.Call("stopperStride"); break;
+                case 6:
+                    jcReceveur.CallStatic("stopBandService"); break;
+                case 7:
+                    jcReceveur.CallStatic("stopBandService"); break;
+                case 8:
+                    receveur.Call("stopperHR");
+                    receveur.Call("stopperStride"); break;
+                case 9:
+                    jcReceveur.CallStatic("stopBandService"); break;
+                case 10:
+                    jcReceveur.CallStatic("stopBandService"); break;
+            }
         }
         this.deconnexion();
     }
@@ -736,9 +759,13 @@ public class SensorManager : MonoBehaviour
     float pente;
     bool waitingForResistanceVariationActivation = false;
 
+    /// <summary>
+    /// The scene's duplicate that Start removes never ran scanner() (which fetches
+    /// playerActivityContext first): it leaves the shared sensor and its status alone.
+    /// </summary>
     public void OnDestroy()
     {
-        deconnexion();
+        if (playerActivityContext != null) deconnexion();
     }
 
     /// <summary>

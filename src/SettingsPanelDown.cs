@@ -9,21 +9,21 @@ public class SettingsPanelDown : MonoBehaviour {
     public SettingsMenuControl settingsMenu;
 
     void Update () {
-		// This throws if nothing is selected, because currentSelectedGameObject is then null. Each
-		// show method ignores calls for a panel that is already open.
-		if(Input.GetKeyDown("down") && EventSystem.current.currentSelectedGameObject.Equals(settingsMenu.HRFlicDefaultSelectable.gameObject)){
+		// With nothing selected currentSelectedGameObject is null and no panel opens. Each show
+		// method ignores calls for a panel that is already open.
+		if(Input.GetKeyDown("down") && EventSystem.current.currentSelectedGameObject == settingsMenu.HRFlicDefaultSelectable.gameObject){
             settingsMenu.showHRFlicPanel();
         }
 
-        if(Input.GetKeyDown("down") && EventSystem.current.currentSelectedGameObject.Equals(settingsMenu.sensorDefaultSelectable.gameObject)){
+        if(Input.GetKeyDown("down") && EventSystem.current.currentSelectedGameObject == settingsMenu.sensorDefaultSelectable.gameObject){
             settingsMenu.showSensorPanel();
         }
 
-        if(Input.GetKeyDown("down") && EventSystem.current.currentSelectedGameObject.Equals(settingsMenu.UploadDefaultSelectable.gameObject)){
+        if(Input.GetKeyDown("down") && EventSystem.current.currentSelectedGameObject == settingsMenu.UploadDefaultSelectable.gameObject){
             settingsMenu.showUploadPanel();
         }
 
-        if(Input.GetKeyDown("down") && EventSystem.current.currentSelectedGameObject.Equals(settingsMenu.usersDefaultSelectable.gameObject)) {
+        if(Input.GetKeyDown("down") && EventSystem.current.currentSelectedGameObject == settingsMenu.usersDefaultSelectable.gameObject) {
             settingsMenu.showUsersPanel();
         }
     }

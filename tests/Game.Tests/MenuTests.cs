@@ -276,6 +276,10 @@ namespace Game.Tests
             Do("call UsersTab Button.Select");
             Assert.True(Shown(settings.usersPanel));
             Assert.False(Shown(settings.sensorPanel));
+            // A click on empty space leaves nothing selected: the down key opens nothing.
+            EventSystem.current.SetSelectedGameObject(null);
+            Do("key DownArrow");
+            Assert.True(Shown(settings.usersPanel));
             Do("call HRFlicDefaultSelectable Selectable.Select");
             Do("key DownArrow");
             Assert.True(Shown(settings.hrflicPanel));

@@ -165,6 +165,22 @@ namespace Game.Tests
             Assert.Equal("Not Found", Menu.sensorCheckStatus.text);
             Assert.False(PhotonNetwork.connected);
             Assert.False(Play.Shown(Menu.multiplayerRoomsPanel));
+            Do("call SensorManager SensorManager.stopAndHideGoToSettings");
+            Assert.True(Play.Shown(Menu.settingsPanel));
+            Assert.False(Play.Shown(Menu.sensorCheckPanel));
+            Call("MenuControl.hideToggleSettingsPanel");
+
+            // An FTMS bike with its address is searched as the race would, then a new room is made.
+            PlayerPrefs.SetInt("strideType", 9);
+            PlayerPrefs.SetString("btleFTMSBikeAdress", "AA:BB:CC:DD:EE:0F");
+            Call("NavigationMenuPrincipal.onPlayMultiplayerGame");
+            Play.RunUntil(() => Play.Info == "Sensor found!", 3f);
+            Play.RunUntil(() => PhotonNetwork.connected, 3f);
+            Call("MenuControl.createNewMultiplayerRoom");
+            Assert.True(Play.Shown(Menu.selectionPanel));
+            Do("key Escape");
+            Assert.False(Play.Shown(Menu.selectionPanel));
+            Assert.False(Play.Shown(Menu.quitterPanel));
             NoScriptErrors();
         }
 

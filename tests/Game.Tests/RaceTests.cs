@@ -247,6 +247,13 @@ namespace Game.Tests
             Assert.Equal(2.777f + 0.13888f, Device.valeurSpeed, 4);
             for (int i = 0; i < 10; i++) Do("key UpArrow");
             Assert.Equal(3.8888f, Device.valeurSpeed);
+
+            // An ANT foot pod and strap running: playing without them stops them.
+            PlayerPrefs.SetInt("HRActive", 1);
+            Level("Track", "400", 0);
+            Assert.True(ANTHrReceiver.connected == 1 && ANTHrReceiver.HRStarted);
+            Do("call Interface MainMenuControl.playWithoutSensorButtonClick");
+            Assert.False(ANTHrReceiver.connected == 1 || ANTHrReceiver.HRStarted);
             NoScriptErrors();
         }
 

@@ -160,6 +160,13 @@ namespace Game.Tests
             Assert.Equal(12345, ANTHrReceiver.instance.numIdStride);
             Assert.Equal(54321, ANTHrReceiver.instance.numId);
             Assert.True(ANTHrReceiver.connected == 1 && ANTHrReceiver.HRStarted);
+
+            // Back in the settings (the ANT receiver loaded for the saved foot pod), a sensor chosen later.
+            OpenSettings();
+            Do("call Settings ANT_Search.wantToScan");
+            Do("call Settings ANT_Search.androidScanLater");
+            Run(0.2f);
+            Assert.Equal("Select later while playing", Settings.strideIDTxt.text);
             NoScriptErrors();
         }
 
@@ -212,6 +219,7 @@ namespace Game.Tests
             Set("strideTypeDropDown", "BLE Power");
             Do("call Settings ANT_Search.scannerHR");
             Assert.StartsWith("Heart rate is only available with ANT+", Info);
+            Run(0.2f);
             NoScriptErrors();
         }
 
