@@ -5,14 +5,13 @@ public class BMXWheel : MonoBehaviour{
     public bool rear;
 
 	void Start () {
-		
+        // Setting the speed to a constant overrides any value set in the Inspector.
+        vitesse = 10;
+        // The looping iTween rotation is started once; it then runs by itself.
+        iTween.RotateBy(this.gameObject, iTween.Hash("x", vitesse, "easeType", "linear", "loopType", "loop", "name", "working1"));
 	}
 	
 	// Update is called once per frame
 	void Update () {
-        // Setting the speed to a constant every frame overrides any value set in the Inspector.
-        vitesse = 10;
-        // Starts a looping iTween rotation on every frame rather than once in Start.
-        iTween.RotateBy(this.gameObject, iTween.Hash("x", vitesse, "easeType", "linear", "loopType", "loop", "name", "working1"));
     }
 }

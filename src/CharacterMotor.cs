@@ -312,6 +312,8 @@ public class CharacterMotor : AbstractBehaviour
         {
             movement._playerExtras.sensDirect = !movement._playerExtras.sensDirect;
             ChangementWaypoint(path.nextWaypoint);
+            // The old t belongs to the previous curve, so the search starts again from 0.
+            path.ti = 0f;
             m_Rigidbody.isKinematic = true;
             path.freiner = true;
             path.demiTourEffectue = false;
@@ -329,6 +331,8 @@ public class CharacterMotor : AbstractBehaviour
 
         RaycastHit tiltCheck;
         float xAngleNew = transform.localEulerAngles.x;
+        // Euler angles run from 0 to 360, so a slight nose-down pitch is brought back below 0.
+        if (xAngleNew > 180f) xAngleNew -= 360f;
         // Bike pitch follows the ground normal under it, measured around the bike's right axis.
         if (movement.isBike && Physics.Raycast(transform.position, -Vector3.up, out tiltCheck, 100f))
         {
@@ -560,7 +564,7 @@ public class CharacterMotor : AbstractBehaviour
             else
             {
                 Debug.Log("pas de force appliquee");
-                m_Rigidbody.AddRelativeForce(new Vector3(-11f * movement_dir.x, -11f * movement_dir.y, -11 * movement_dir.z), ForceMode.Acceleration);
+                m_Rigidbody.AddForce(new Vector3(-11f * movement_dir.x, -11f * movement_dir.y, -11 * movement_dir.z), ForceMode.Acceleration);
                 path.freiner = false;
                 float sqrVelo = movement_dir.sqrMagnitude;
                 if (((path.freiner)&& (sqrVelo < 2.0f) && (!(path.demiTourEffectue)))) {

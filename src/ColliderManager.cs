@@ -26,7 +26,7 @@ public class ColliderManager : MonoBehaviour
 			if (niv.ligneDroite) // s'il s'agit d'une collision avec un circuit
 			{
 				
-				if ((hit.transform.localEulerAngles.z < 70 && hit.transform.localEulerAngles.z > -70) || hit.transform.localEulerAngles.z > 110 || hit.transform.localEulerAngles.z < -110 )
+				if ((hit.transform.localEulerAngles.z < 70 || hit.transform.localEulerAngles.z > 290) || (hit.transform.localEulerAngles.z > 110 && hit.transform.localEulerAngles.z < 250) )
 				{
 					if (mop.sensDirect)
 					{
@@ -151,13 +151,13 @@ public class ColliderManager : MonoBehaviour
 				if (GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne == true && ! this.GetComponent<Health>().invincibility)
 				{
 					RespawnPoint rp = hit.collider.GetComponent<RespawnPoint>();
-					if (rp.ennemyMobile)
+					if (rp != null && rp.ennemyMobile)
 					{
 						// Recule manuellement le sanglier
 						this.GetComponent<Health>().respawnPoint = this.transform.position - 5 * this.transform.forward;
 						Destroy(hit.collider.gameObject);
 					}
-					else
+					else if (rp != null)
 					{
 						this.GetComponent<Health>().respawnPoint = rp.point;
 					}

@@ -14,6 +14,10 @@ public class Descructible : MonoBehaviour {
 
     public void explode()
     {
+        // Destroy takes effect later, so a second contact in the meantime must not explode again.
+        if (exploser)
+            return;
+        exploser = true;
         GameObject.Find("Parametres").GetComponent<NiveauGoogle>().UnlockAchievement("ACHIEVEMENT_ID_PLACEHOLDER");
         Destroy(gameObject);
         if (GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne)

@@ -235,12 +235,13 @@ public class MoveOnPath : MonoBehaviour {
             }
             else
             {
-                int indice = currentWaypoint + Mathf.FloorToInt(t) - 1;
+                // As above: t = -1.7 moves back 2 waypoints and returns 0.3.
+                int indice = currentWaypoint + Mathf.FloorToInt(t);
                 if (indice > 0)
-                    ChangementWaypoint((currentWaypoint + Mathf.FloorToInt(t) - 1) % targets.Length);
+                    ChangementWaypoint((currentWaypoint + Mathf.FloorToInt(t)) % targets.Length);
                 else
-                    ChangementWaypoint((targets.Length + currentWaypoint + Mathf.FloorToInt(t) - 1) % targets.Length);
-                return 1 - t - Mathf.Floor(-t);
+                    ChangementWaypoint((targets.Length + currentWaypoint + Mathf.FloorToInt(t)) % targets.Length);
+                return t - Mathf.Floor(t);
             }
 
         }
@@ -302,6 +303,8 @@ public class MoveOnPath : MonoBehaviour {
         if (!myRigidbody.isKinematic) {
             sensDirect = !sensDirect;
             ChangementWaypoint(nextWaypoint);
+            // The old sample index belongs to the previous curve, so it is reset.
+            i0 = 0;
             myRigidbody.isKinematic = true;
             freiner = true;
             demiTourEffectue = false;
@@ -400,7 +403,7 @@ public class MoveOnPath : MonoBehaviour {
             myRigidbody.AddRelativeForce(new Vector3(0f, 0f, Mathf.Clamp(k * speed * speed - k * curVelocity.sqrMagnitude, 0f, 50f)), ForceMode.Force);
         } else {
             // VelocityChange applies the change directly, ignoring mass.
-            myRigidbody.AddRelativeForce(new Vector3(-11 * curVelocity.x, -11 * curVelocity.y, -11 * curVelocity.z), ForceMode.VelocityChange);
+            myRigidbody.AddForce(new Vector3(-11 * curVelocity.x, -11 * curVelocity.y, -11 * curVelocity.z), ForceMode.VelocityChange);
             freiner = false;
             float v2 = curVelocity.sqrMagnitude;
             if (freiner && v2 < 2f && !demiTourEffectue) {

@@ -265,6 +265,8 @@ public class MoveOnPath2 : MonoBehaviour
         {
             sensDirect = !sensDirect;
             ChangementWaypoint(nextWaypoint);
+            // The old t belongs to the previous curve, so the search starts again from 0.
+            ti = 0f;
             myRigidbody.isKinematic = true;
             freiner = true;
             demiTourEffectue = false;
@@ -347,6 +349,8 @@ public class MoveOnPath2 : MonoBehaviour
     {
         // This runs after the physics step, so it overrides the rotation that physics produced.
         float x = transform.localEulerAngles.x;
+        // Euler angles run from 0 to 360, so a slight nose-down pitch is brought back below 0.
+        if (x > 180f) x -= 360f;
         if (isBike)
         {
             RaycastHit hit;
@@ -410,7 +414,7 @@ public class MoveOnPath2 : MonoBehaviour
         }
         else
         {
-            myRigidbody.AddRelativeForce(new Vector3(-11 * curVelocity.x, -11 * curVelocity.y, -11 * curVelocity.z), ForceMode.VelocityChange);
+            myRigidbody.AddForce(new Vector3(-11 * curVelocity.x, -11 * curVelocity.y, -11 * curVelocity.z), ForceMode.VelocityChange);
             freiner = false;
             float v2 = curVelocity.sqrMagnitude;
             if (freiner && v2 < 2f && !demiTourEffectue)

@@ -73,20 +73,25 @@ public class PlayerExtras : Photon.PunBehaviour {
         {
             val = 0.75f + (3f - dst) * 0.13f;
         }
-        val = Mathf.Clamp(0.75f + ((dst) / (distanceLimite - 3f)) * 0.25f, 0f, 0.999f);
+        else
+            val = Mathf.Clamp(0.75f + ((dst) / (distanceLimite - 3f)) * 0.25f, 0f, 0.999f);
         return val;
     }
     
 
     // Use this for initialization
     void Start () {
-        rang = 0;
-        arrive = false;
-        sensDirect = true;
-        if (Preferences.Instance.joueurChoisi != 0)
-            kSpeed = Random.Range(0.92f, 1.08f) * kSpeed;
-        kEndurance = Random.Range(0.95f, 1.05f) * kEndurance;
-        nbImpactPetard = 0;
+        // A racer put back by onRespawnPlayer (pretACourir false) keeps what copyPlayerExtra gave it.
+        if (pretACourir)
+        {
+            rang = 0;
+            arrive = false;
+            sensDirect = true;
+            if (Preferences.Instance.joueurChoisi != 0)
+                kSpeed = Random.Range(0.92f, 1.08f) * kSpeed;
+            kEndurance = Random.Range(0.95f, 1.05f) * kEndurance;
+            nbImpactPetard = 0;
+        }
         mop = gameObject.GetComponent<MoveOnPath3>();
 
     }

@@ -12,6 +12,7 @@ public class PrefabGenerator : MonoBehaviour
 
     public void GeneratePrefabs()
     {
+        lastX = 0;
         if(averageSpacing != 0)
         {
             int nbAPlacer = (int)(dstTotale / averageSpacing);

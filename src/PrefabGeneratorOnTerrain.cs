@@ -42,7 +42,7 @@ public class PrefabGeneratorOnTerrain : MonoBehaviour
 				obj.transform.localScale = new Vector3(Random.Range(minScaleX, maxScaleX), Random.Range(minScaleY, maxScaleY), Random.Range(minScaleZ, maxScaleZ));
 				lastX = lastX + minSpacing + spacing;
                 RaycastHit hit;
-                if (Physics.Raycast(obj.transform.position, Vector3.up, out hit))
+                if (Physics.Raycast(obj.transform.position, -Vector3.up, out hit))
                 {
                     obj.transform.position = hit.point;
 				}

@@ -53,8 +53,8 @@ public class RabbitScript : MonoBehaviour {
         bool isPlayer = false;
         if (Preferences.Instance.ridingMode) {
             // When riding, the collider sits on a child of the player, so the tag is read on the
-            // parent.
-            isPlayer = C.transform.parent.gameObject.tag.Equals("Player") && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne;
+            // parent; a root object such as the ground has none.
+            isPlayer = C.transform.parent != null && C.transform.parent.gameObject.tag.Equals("Player") && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne;
         } else {
             isPlayer = (C.gameObject.tag == "Player" && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne);
         }

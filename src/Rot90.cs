@@ -9,7 +9,7 @@ public class Rot90 : MonoBehaviour {
     public void childrenRotation90() {
         Transform[] trans = GetComponentsInChildren<Transform>();
         for (var i = 0; i < trans.Length; i++) {
-            trans[i].Rotate(trans[i].up, 90, Space.Self);
+            trans[i].Rotate(trans[i].up, 90, Space.World);
         }
     }
 }

@@ -65,6 +65,11 @@ public class SmoothFollow2D : MonoBehaviour
 			// Convert the angle into a rotation
 			Quaternion currentRotation = Quaternion.Euler (0, currentRotationAngle, 0);
 
+			// The target may be given (or replaced at a respawn) before FixedUpdate finds the player.
+			if (mop == null) {
+				mop = target.GetComponent<MoveOnPath3> ();
+			}
+
 			// Set the position of the camera on the x-z plane to:
 			// distance meters behind the target
 			if (mop.velocityMagnitude > 0 || !mop._niveau.depart_donne) {

@@ -77,7 +77,7 @@ namespace Host
             arbres.maxSpacing = arbres.averageSpacing = 30f;
             arbres.GeneratePrefabs();
             arbres.gameObject.AddComponent<Rot90>().childrenRotation90();
-            PrefabGeneratorOnTerrain rochers = Along(new GameObject("Rochers"), null, 0f, -1f, 3f + Lanes * LaneWidth).AddComponent<PrefabGeneratorOnTerrain>();
+            PrefabGeneratorOnTerrain rochers = Along(new GameObject("Rochers"), null, 0f, 1f, 3f + Lanes * LaneWidth).AddComponent<PrefabGeneratorOnTerrain>();
             rochers.objets = new[] { Engine.Prefab("Rocher", g => g.AddComponent<MeshRenderer>()) };
             rochers.dstTotale = d;
             rochers.minSpacing = 20f;

@@ -124,6 +124,11 @@ namespace Game.Tests
             Assert.True(X > x);
             Assert.NotEqual(time, Find<Text>("Temps").text);
             Assert.True(n.ftemps_course > 20f);
+
+            // An enemy with no respawn point of its own still hurts.
+            GameObject pieu = new GameObject("Pieu", typeof(BoxCollider)) { tag = "Enemy" };
+            pieu.transform.position = new Vector3(X + 5f, 0.5f, Player.transform.position.z);
+            RunUntil(() => h.currentHealth == 2, 5f);
             NoScriptErrors();
         }
 
@@ -179,6 +184,17 @@ namespace Game.Tests
                 Assert.InRange(t.position.x - x, 7f, 9.5f);
                 Assert.Equal(Host.Scenes.Lanes * Host.Scenes.LaneWidth, t.position.z, 3);
             }
+
+            // The Draisine turned round late in a segment turns where it is, then rides back.
+            MoveOnPath2 draisine = GameObject.Find("Draisine").GetComponent<MoveOnPath2>();
+            Func<int, float> wx = i => draisine.targets[i].position.x;
+            RunUntil(() => (draisine.transform.position.x - wx(draisine.currentWaypoint)) / (wx(draisine.nextWaypoint) - wx(draisine.currentWaypoint)) > 0.7f, 5f);
+            float xd = draisine.transform.position.x;
+            Do("key J");
+            Run(0.2f);
+            Assert.InRange(draisine.transform.position.x, xd - 1.5f, xd + 1.5f);
+            Run(1f);
+            Assert.True(draisine.transform.position.x < xd - 3f);
             NoScriptErrors();
         }
 
