@@ -504,9 +504,12 @@ public class InfoJoueursRace : MonoBehaviour
         if (_player == null)
         {
             _player = GameObject.FindGameObjectWithTag("Player");
-            _pe = _player.GetComponent<PlayerExtras>();
-            mop = _player.GetComponent<MoveOnPath3>();
-            _controller = _player.GetComponent<CharacterController>();
+            if (_player != null)
+            {
+                _pe = _player.GetComponent<PlayerExtras>();
+                mop = _player.GetComponent<MoveOnPath3>();
+                _controller = _player.GetComponent<CharacterController>();
+            }
 
         }
         else
@@ -550,7 +553,7 @@ public class InfoJoueursRace : MonoBehaviour
                 {
                     // Below 10 display units the distance shows two decimals with zero padding, so
                     // 2.05 does not read as 2.5; from 10 up it shows one decimal.
-                    if (Mathf.Floor(_pe.distanceParcourue / 3000f) < 10f)
+                    if (Mathf.Floor(_pe.distanceParcourue / (Preferences.Instance.ridingMode ? 1205f : 3000f)) < 10f)
                     {
                         if (Preferences.Instance.ridingMode)
                         {
@@ -596,13 +599,13 @@ public class InfoJoueursRace : MonoBehaviour
 
                     if (Preferences.Instance.ridingMode)
                     {
-                        // The integer part uses the smoothed speed but the decimal uses the raw
-                        // speed, so the two parts can come from different values.
-                        virtualspeed.text = Mathf.Floor(virtualSpeed * 3f).ToString() + "." + Mathf.RoundToInt(10f * (mop.velocityMagnitude * 3f - Mathf.Floor(mop.velocityMagnitude * 3f)));
+                        // The integer and decimal parts both come from the smoothed speed rounded
+                        // to one decimal, so the decimal stays one digit.
+                        virtualspeed.text = (Mathf.RoundToInt(virtualSpeed * 30f) / 10).ToString() + "." + Mathf.RoundToInt(virtualSpeed * 30f) % 10;
                     }
                     else
                     {
-                        virtualspeed.text = Mathf.Floor(virtualSpeed * 1.2f).ToString() + "." + Mathf.RoundToInt(10f * (mop.velocityMagnitude * 1.2f - Mathf.Floor(mop.velocityMagnitude * 1.2f)));
+                        virtualspeed.text = (Mathf.RoundToInt(virtualSpeed * 12f) / 10).ToString() + "." + Mathf.RoundToInt(virtualSpeed * 12f) % 10;
                     }
                 }
 

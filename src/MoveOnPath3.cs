@@ -598,17 +598,20 @@ public class MoveOnPath3 : MonoBehaviour
         }
 
         // Smoothly move the weight to the new value
-        if (_controller.isGrounded)
+        if (m_Animator)
         {
-            currentWeight = Mathf.Lerp(currentWeight, 0.0f, speed * Time.deltaTime); // Ground Weight;
-            m_Animator.SetLayerWeight(1, currentWeight);
+            if (_controller.isGrounded)
+            {
+                currentWeight = Mathf.Lerp(currentWeight, 0.0f, speed * Time.deltaTime); // Ground Weight;
+                m_Animator.SetLayerWeight(1, currentWeight);
+            }
+            else
+            {
+                currentWeight = Mathf.Lerp(currentWeight, 0.0f, speed * Time.deltaTime); // Air Weight;
+                m_Animator.SetLayerWeight(1, currentWeight);
+            }
+            m_Animator.SetBool("Wall", false);
         }
-        else
-        {
-            currentWeight = Mathf.Lerp(currentWeight, 0.0f, speed * Time.deltaTime); // Air Weight;
-            m_Animator.SetLayerWeight(1, currentWeight);
-        }
-        m_Animator.SetBool("Wall", false);
 
 
 

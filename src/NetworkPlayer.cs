@@ -164,7 +164,7 @@ public class NetworkPlayer : PunBehaviour
 		    _punManager = GameObject.Find("PUNManager").GetComponent<PUNMultiplayerManager>();
 	    }
 
-        if (_localPe == null)
+        if (_localPe == null && GameObject.FindGameObjectWithTag("Player") != null)
         {
             _localPe = GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerExtras>();
         }
@@ -225,11 +225,11 @@ public class NetworkPlayer : PunBehaviour
 				    {
 					    // After snapping to the sampled position, the only error left is the
 					    // distance covered since that sample was sent.
-					    erreur = (mop._niveau.ftemps_course-timeLastData) * estimatedSpeed;
+					    erreur = -(mop._niveau.ftemps_course-timeLastData) * estimatedSpeed;
 				    }
 				    else
 				    {
-					    erreur = -(mop._niveau.ftemps_course-timeLastData) * estimatedSpeed;
+					    erreur = (mop._niveau.ftemps_course-timeLastData) * estimatedSpeed;
 				    }
 
 				    mop.speed = Mathf.Clamp(sp + kp_erreur * erreur, 0,

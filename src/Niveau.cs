@@ -285,7 +285,7 @@ public class Niveau : MonoBehaviour {
         }
         // The flag stops onFootpodConnected from shifting the same objects a second time.
         objetsDecales = true;
-        UnityEngine.Debug.Log("Decalage objets départ : "+GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerExtras>().number.ToString());
+        UnityEngine.Debug.Log("Decalage objets départ : "+num.ToString());
     }
 
     /// <summary>
@@ -453,7 +453,7 @@ public class Niveau : MonoBehaviour {
             GameObject.Find("Mobile Canvas").GetComponent<MobileInput>().input = joueur;
 
             joueurLocal.GetComponent<PlayerExtras>().nom = Preferences.Instance.playerName;
-            joueurLocal.GetComponent<PlayerExtras>().number = num;
+            joueurLocal.GetComponent<PlayerExtras>().number = num + 1;
 
             // The local racer keeps its "Player" tag, while a remote racer is retagged
             // "OtherPlayers" so the AI set-up and ranking searches find it.
@@ -464,7 +464,7 @@ public class Niveau : MonoBehaviour {
         {
             joueur.tag = "OtherPlayers";
             TableauJoueur[num] = joueur.GetComponent<PlayerExtras>();
-            TableauJoueur[num].number = num;
+            TableauJoueur[num].number = num + 1;
             finJoueur[num] = false;
             TableauJoueur[num].rang = 1;
             nbJoueurs++;

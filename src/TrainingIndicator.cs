@@ -81,7 +81,7 @@ public class TrainingIndicator : MonoBehaviour
         // 10 x VO2 1-1
         "0,1.11,60,1.15,120,0.9,150,1.5,210,0.8,270,1.5,330,0.8,390,1.5,450,0.8,510,1.5,580,0.8",
         // Pyra 2 1/2 3 4 3 2 1/2 * 2
-        "0,0.83,30,1.95,50,0.83,80,1.95,100,0.83,130,1.95,150,0.83,180,1.95,200,0.83,230,1.95,250,0.83,370,0.83,300,1.95,320,0.83,350,1.95,370,0.83,400,1.95,420,0.83,450,1.95,470,0.83,500,1.95,520,0.83",
+        "0,0.83,30,1.95,50,0.83,80,1.95,100,0.83,130,1.95,150,0.83,180,1.95,200,0.83,230,1.95,250,0.83,280,0.83,300,1.95,320,0.83,350,1.95,370,0.83,400,1.95,420,0.83,450,1.95,470,0.83,500,1.95,520,0.83",
         // 10 min Z 4
         "0,0.62,900,0.78,960,0.62,1020,0.78,1080,0.62,1140,0.78,1200,0.62,1260,0.78,1320,0.62,1380,0.68,1680,1.45,1800,0.65,1920,1.45,2040,0.65,2160,1.45,2280,0.65,2400,1.45,2520,0.65,2640,1.45,2760,0.65,2880,1.45,3000,0.65,3600,1.35,3960,0.65,4600,0",
         // 4 x Anaerobiq
@@ -209,8 +209,8 @@ public class TrainingIndicator : MonoBehaviour
 
         for (int i = 0; i < Ntableau.Length - 1; i += 2)
         {
-            tableauTemps[i / 2] = float.Parse(Ntableau[i]);
-            tableauConsignes[i / 2] = float.Parse(Ntableau[i + 1]);
+            tableauTemps[i / 2] = float.Parse(Ntableau[i], System.Globalization.CultureInfo.InvariantCulture);
+            tableauConsignes[i / 2] = float.Parse(Ntableau[i + 1], System.Globalization.CultureInfo.InvariantCulture);
         }
 
         initialiseConsigne(0.0f);
@@ -355,7 +355,7 @@ public class TrainingIndicator : MonoBehaviour
                 fondPuissance.color = rouge;
             }
         }
-        else
+        else if (GameObject.FindGameObjectWithTag("Player") != null)
         {
             _antStride = GameObject.FindGameObjectWithTag("Player").GetComponent<ANT_Mobile_Stride_HR>();
         }

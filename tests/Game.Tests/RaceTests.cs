@@ -333,6 +333,26 @@ namespace Game.Tests
 
             RunUntil(() => training.indiceConsigneEnCours == 2, 21f);
             Assert.StartsWith("End of training session", Info);
+
+            // The doubled pyramid steps on through its recovery at 250 s (30 s, then the second pyramid).
+            Preferences.Instance.entrainementChoisi = 16;
+            Do("sensor 1");
+            n = Level("Track", "5000", 5);
+            training = Find<TrainingIndicator>("TrainingIndicator");
+            RunUntil(() => training.indiceConsigneEnCours == 10, 265f);
+            Assert.Equal("166W for 30s", Info);
+
+            // On a phone set to French (a comma for decimals) the workouts still read.
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+            try
+            {
+                Preferences.Instance.entrainementChoisi = 1;
+                Level("Track", "400", 5);
+                Run(0.35f);
+                Assert.Equal("130 W", Find<TrainingIndicator>("TrainingIndicator").consigneText.text);
+            }
+            finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
             NoScriptErrors();
         }
 
