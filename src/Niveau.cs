@@ -187,7 +187,7 @@ public class Niveau : MonoBehaviour {
     {
         for (int i = 0; i < TableauJoueur.Length; i++)
         {
-            if (TableauJoueur[i].tag.Equals("OtherPlayers") && TableauJoueur[i].GetComponent<NetworkPlayer>() == null)
+            if (TableauJoueur[i] != null && TableauJoueur[i].tag.Equals("OtherPlayers") && TableauJoueur[i].GetComponent<NetworkPlayer>() == null)
             {
                 TableauJoueur[i].kSpeed = TableauJoueur[i].kSpeed / factor;
             }

@@ -37,9 +37,9 @@ namespace Game.Tests
         }
 
         /// <summary>Bob online in the Track 100 room that he made, the level loaded; alice joins it (slot 1) with her Cow.</summary>
-        static PhotonPlayer AliceInBobsRoom()
+        static PhotonPlayer AliceInBobsRoom(int strideType = 0)
         {
-            Bob();
+            Bob(strideType);
             Call("NavigationMenuPrincipal.onPlayMultiplayerGame");
             Play.RunUntil(() => PhotonNetwork.connected, 3f);
             Call("MenuControl.createNewMultiplayerRoom");
@@ -187,7 +187,8 @@ namespace Game.Tests
         [Fact]
         public void TheMasterStartsOnceEveryPlayerSentItsDelayAndEachStartsShiftedByItsOwn()
         {
-            PhotonPlayer alice = AliceInBobsRoom();
+            // Bob's sensor is what the Bluetooth search finds (a BLE foot pod); its AI pace rule runs while slots are still empty.
+            PhotonPlayer alice = AliceInBobsRoom(7);
             Do("sensor 5");
             Run(1f);
             Assert.Empty(Sent("calculDecalageDepart"));
