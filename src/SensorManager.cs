@@ -452,45 +452,14 @@ public class SensorManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Stops the active plugin as deconnexion does (band types through the class, the others
-    /// through the instance), then disconnects. After a scan that timed out the plugin is already
-    /// released, so there is nothing to stop.
+    /// Marks the search stopped, then disconnects: deconnexion stops the active plugin (band types
+    /// through the class, the others through the instance). After a scan that timed out the plugin
+    /// is already released, so there is nothing to stop.
     /// </summary>
     public void stopSearchSensor()
     {
         Preferences.Instance.multiplayerSensorStatus = 1;
         if (GameObject.Find("Interface").GetComponent<MenuControl>() != null) GameObject.Find("Interface").GetComponent<MenuControl>().majSensorCheckInfo();
-        if (jcReceveur != null && receveur != null)
-        {
-            switch (this.strideType)
-            {
-                case 1:
-                    jcReceveur.CallStatic("stopBandService"); break;
-                case 2:
-                    jcReceveur.CallStatic("stopBandService"); break;
-                case 0:
-                    receveur.Call("stopperHR");
-                    receveur.Call("stopperStride"); break;
-                case 3:
-                    receveur.Call("stopBandService"); break;
-                case 4:
-                    jcReceveur.CallStatic("stopBandService"); break;
-                case 5:
-                    receveur.Call("stopperHR");
-                    receveur.Call("stopperStride"); break;
-                case 6:
-                    jcReceveur.CallStatic("stopBandService"); break;
-                case 7:
-                    jcReceveur.CallStatic("stopBandService"); break;
-                case 8:
-                    receveur.Call("stopperHR");
-                    receveur.Call("stopperStride"); break;
-                case 9:
-                    jcReceveur.CallStatic("stopBandService"); break;
-                case 10:
-                    jcReceveur.CallStatic("stopBandService"); break;
-            }
-        }
         this.deconnexion();
     }
 
