@@ -69,7 +69,7 @@ public class ClientInGameManager : MonoBehaviour
 			return;
 		}     
 		
-		StartCoroutine(logIn(mailt, passt, (PlayerPrefs.GetInt("WindowsAutoLogin", 0) == 1 ? true : false)));
+		StartCoroutine(logIn(mailt, passt, PlayerPrefs.GetInt("WindowsAutoLogin", 0) == 1));
 	}
 
 	public void majPreferencesWithJson (JSONNode monNode)
@@ -117,7 +117,6 @@ public class ClientInGameManager : MonoBehaviour
 		UnityWebRequest www =  UnityWebRequest.Get("https://clientservice.example/api/clients?mail=" + UnityWebRequest.EscapeURL(mailt));	
 		www.SetRequestHeader("Authorization", Preferences.authentificationBasic(mailt, passt));
 		
-		string passw = passLogInIF.text; 
 		passLogInIF.text = "";
 
 		www.SetRequestHeader("Content-Type","application/json");     
@@ -132,7 +131,7 @@ public class ClientInGameManager : MonoBehaviour
 			GetComponent<MenuControl>().afficheInfo("Error during Log In");
 			if ((string)monNode["message"] != null)
 			{
-				GetComponent<MenuControl>().afficheInfo(((JSONNode)monNode["message"]).Value);
+				GetComponent<MenuControl>().afficheInfo(monNode["message"].Value);
 			}
 			
 		}
@@ -178,7 +177,7 @@ public class ClientInGameManager : MonoBehaviour
 					}
 				}
 				
-				PlayerPrefs.SetInt("WindowsAutoLogin", (autolog == true ? 1 : 0));
+				PlayerPrefs.SetInt("WindowsAutoLogin", (autolog ? 1 : 0));
 				
 				
 				if (PlayerPrefs.GetInt("askForPlayerSelection", 0) == 1 || PlayerPrefs.GetInt("numberOfPlayers", 0) == 0 || Preferences.Instance.proVersion )

@@ -102,7 +102,7 @@ public class ClientManager : MonoBehaviour
 			return;
 		}     
 		
-		StartCoroutine(logIn(mailt, passt, (PlayerPrefs.GetInt("WindowsAutoLogin", 0) == 1 ? true : false)));
+		StartCoroutine(logIn(mailt, passt, PlayerPrefs.GetInt("WindowsAutoLogin", 0) == 1));
 	}
 	
 	
@@ -156,7 +156,6 @@ public class ClientManager : MonoBehaviour
 		UnityWebRequest www =  UnityWebRequest.Get("https://clientservice.example/api/clients?mail=" + UnityWebRequest.EscapeURL(mailt));	
 		www.SetRequestHeader("Authorization", Preferences.authentificationBasic(mailt, passt));
 		
-		string passw = passLogInIF.text; 
 		passLogInIF.text = "";
 
 		www.SetRequestHeader("Content-Type","application/json");     
@@ -171,7 +170,7 @@ public class ClientManager : MonoBehaviour
 			GetComponent<MenuControl>().afficheInfo("Error during Log In");
 			if ((string)monNode["message"] != null)
 			{
-				GetComponent<MenuControl>().afficheInfo(((JSONNode)monNode["message"]).Value);
+				GetComponent<MenuControl>().afficheInfo(monNode["message"].Value);
 			}
 			
 		}
@@ -218,7 +217,7 @@ public class ClientManager : MonoBehaviour
 					}
 				}
 				
-				PlayerPrefs.SetInt("WindowsAutoLogin", (autolog == true ? 1 : 0));				
+				PlayerPrefs.SetInt("WindowsAutoLogin", (autolog ? 1 : 0));				
 				
 				if (Preferences.Instance.proVersion && PlayerPrefs.GetInt("PROLockAsked", 0) == 0)
 				{
