@@ -34,9 +34,6 @@ public class DataBaseManager : MonoBehaviour
         yield return new WaitForSeconds(1.0f);
         wantToUpdatePlayer = true;
         JSONPlayer monNode = new JSONPlayer();
-        Niveau niv = GameObject.Find("Parametres").GetComponent<Niveau>();
-        GameObject playerL;
-        playerL = GameObject.FindGameObjectWithTag("Player");
         monNode.id = Preferences.Instance.tordalorUserId;
         monNode.fitness_level = Preferences.niveauJoueurEquivalent(GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerExtras>().ftempsFinal);
         bool first = false;
@@ -57,10 +54,6 @@ public class DataBaseManager : MonoBehaviour
         monNode.coins_number = Preferences.Instance.nbPieces;
         string postData = JsonUtility.ToJson(monNode);
         byte[] encodedPostData = Crypto.encrypt(postData, "ENCRYPTION_KEY_PLACEHOLDER");
-        string decodedPostData = Crypto.decrypt(encodedPostData, "");
-
-        byte[] bytes = System.Text.Encoding.UTF8.GetBytes(postData);
-
         JSONEncrypted monNodeEncrypted = new JSONEncrypted();
         monNodeEncrypted.encrypted_data = Convert.ToBase64String(encodedPostData);
         monNodeEncrypted.length = postData.Length;
@@ -104,8 +97,7 @@ public class DataBaseManager : MonoBehaviour
         workoutUploadTraite = true;
         JSONWorkout monNode = new JSONWorkout();
         Niveau niv = GameObject.Find("Parametres").GetComponent<Niveau>();
-        GameObject playerL;
-        playerL = GameObject.FindGameObjectWithTag("Player");
+        GameObject playerL = GameObject.FindGameObjectWithTag("Player");
         if (RetainedUserPicksScript.Instance.multiplayerGame)
         {
             monNode.id_workout = PhotonNetwork.room.Name;

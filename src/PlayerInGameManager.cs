@@ -102,7 +102,7 @@ public class PlayerInGameManager : MonoBehaviour
         monNode.horse_unlocked = Preferences.Instance.horseUnlocked;
         monNode.bombs_number = Preferences.Instance.nbBombes;
         monNode.coins_number = Preferences.Instance.nbPieces;
-        monNode.strava_token = PlayerPrefs.GetString("stravaToken" + PlayerPrefs.GetInt("selectedPlayer", 0), string.Empty); ;
+        monNode.strava_token = PlayerPrefs.GetString("stravaToken" + PlayerPrefs.GetInt("selectedPlayer", 0), string.Empty);
         monNode.ai_speed = PlayerPrefs.GetInt("AILevel", 3);
         monNode.hr_strap_type = 0;
         monNode.hr_strap_active = PlayerPrefs.GetInt("HRActive", 0) == 1;
@@ -111,11 +111,7 @@ public class PlayerInGameManager : MonoBehaviour
         monNode.ftp = (int)PlayerPrefs.GetFloat("FTPValue", 180f);
 
         string postData = JsonUtility.ToJson(monNode);
-        byte[] encodedPostData = easy.Crypto.encrypt(postData, "YOUR_ENCRYPTION_KEY");
-        string decodedPostData = easy.Crypto.decrypt(encodedPostData, "");
-        
-        byte[] bytes = Encoding.UTF8.GetBytes(postData);
-        
+        byte[] encodedPostData = easy.Crypto.encrypt(postData, Preferences.ENCRYPTION_KEY);
         JSONEncrypted monNodeEncrypted = new JSONEncrypted();
         monNodeEncrypted.encrypted_data = System.Convert.ToBase64String(encodedPostData);
         monNodeEncrypted.length = postData.Length;

@@ -133,11 +133,7 @@ public class PlayerManager : MonoBehaviour
 
         string postData = JsonUtility.ToJson(monNode);
 
-        byte[] encodedPostData = easy.Crypto.encrypt(postData, "YOUR_ENCRYPTION_KEY");
-        string decodedPostData = easy.Crypto.decrypt(encodedPostData, "");
-
-        byte[] bytes = System.Text.Encoding.UTF8.GetBytes(postData);
-
+        byte[] encodedPostData = easy.Crypto.encrypt(postData, Preferences.ENCRYPTION_KEY);
         JSONEncrypted monNodeEncrypted = new JSONEncrypted();
         monNodeEncrypted.encrypted_data = System.Convert.ToBase64String(encodedPostData);
         monNodeEncrypted.length = postData.Length;
@@ -201,11 +197,7 @@ public class PlayerManager : MonoBehaviour
 
 		string postData = JsonUtility.ToJson(monNode);
 
-		byte[] encodedPostData = easy.Crypto.encrypt(postData, "YOUR_ENCRYPTION_KEY");
-		string decodedPostData = easy.Crypto.decrypt(encodedPostData, "");
-
-		byte[] bytes = System.Text.Encoding.UTF8.GetBytes(postData);
-
+		byte[] encodedPostData = easy.Crypto.encrypt(postData, Preferences.ENCRYPTION_KEY);
 		JSONEncrypted monNodeEncrypted = new JSONEncrypted();
 		monNodeEncrypted.encrypted_data = System.Convert.ToBase64String(encodedPostData);
 		monNodeEncrypted.length = postData.Length;
