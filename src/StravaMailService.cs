@@ -105,7 +105,7 @@ public class StravaMailService : MonoBehaviour
 		// A missing key makes GetInt return 0, so a false setting is the default in both cases.
 		try
 		{
-			strava = PlayerPrefs.GetInt("stravaAuto") == 1 ? true : false;
+			strava = PlayerPrefs.GetInt("stravaAuto") == 1;
 		}
 		catch
 		{
@@ -114,7 +114,7 @@ public class StravaMailService : MonoBehaviour
 
 		try
 		{
-			mail = PlayerPrefs.GetInt("mailAuto") == 1 ? true : false;
+			mail = PlayerPrefs.GetInt("mailAuto") == 1;
 		}
 		catch
 		{
@@ -136,15 +136,13 @@ public class StravaMailService : MonoBehaviour
 		Debug.Log("Code : " + code);
 		if(code != null)
 		{
-			string url = string.Format(tokenServer);
-
 			WWWForm form = new WWWForm();
 			form.AddField("client_id", clientId);
 			form.AddField("client_secret", clientSecret);
 			form.AddField("code", code);
 			form.AddField("grant_type", "authorization_code");
 			//Send Request and wait for the desired reply
-			UnityWebRequest www = UnityWebRequest.Post(url, form);
+			UnityWebRequest www = UnityWebRequest.Post(tokenServer, form);
 			yield return www.Send();
 			if (www.isNetworkError)
 			{
@@ -283,16 +281,8 @@ public class StravaMailService : MonoBehaviour
 		wantToQuitAfterStrava = true;
 
 		//on upload le fichier sur le compte Strava de l'utilisateur
-        Niveau nivo = GameObject.Find("Parametres").GetComponent<Niveau>();
-		string activityComment = "Arcade Fitness is a bike trainer and treadmill video game for Android.\nGet more info on https://www.fitness-games.example";
-		string niveauNom = Preferences.numNiveauToNom(nivo.numero);
-		string author = string.Empty;
-
-		if(GetComponent<ANT_Mobile_Stride_HR>().moonRunTrouve)
-			author = " with MoonRun ";
-
 		// The upload starts in non-finished-level mode, so it uses the generic name and
-		// description; the comment and author computed above are not passed on.
+		// description.
 		StartCoroutine(Upload(false));
 	}
 
@@ -584,30 +574,21 @@ public class StravaMailService : MonoBehaviour
         // PlayerPrefs and Application can only be read on the main thread.
         adresseMail = PlayerPrefs.GetString("mailAdress");
         dossierFichier = Application.persistentDataPath;
-        Thread UploadJob = new Thread(sendMailCoroutine);
-        UploadJob.IsBackground = true;
-        UploadJob.Start();
+        Thread envoiMail = new Thread(envoyerMail);
+        envoiMail.IsBackground = true;
+        envoiMail.Start();
     }
 
 	string adresseMail;
 	string dossierFichier;
 
-	void sendMailCoroutine()
+	void envoyerMail()
 	{
 		Debug.Log("Debut envoie mail");
 
 		MailMessage mail = new MailMessage();
 
-		string receiver;
-
-		try
-		{
-			receiver = adresseMail;
-		}
-		catch
-		{
-			receiver = string.Empty;
-		}
+		string receiver = adresseMail;
 
 		mail.From = new MailAddress("workouts@fitness-games.example");
 		// With no stored address, no recipient is added and Send is skipped, but mailDone is still
@@ -623,7 +604,7 @@ public class StravaMailService : MonoBehaviour
 		smtpServer.DeliveryMethod = SmtpDeliveryMethod.Network;
 		smtpServer.Host = "auth.smtp.1and1.fr";
 		smtpServer.Port = 587;
-		smtpServer.Credentials = new System.Net.NetworkCredential("workouts@fitness-games.example", "YOUR_SMTP_PASSWORD") as ICredentialsByHost;
+		smtpServer.Credentials = new System.Net.NetworkCredential("workouts@fitness-games.example", "YOUR_SMTP_PASSWORD");
 		smtpServer.EnableSsl = true;
 		// This replaces the process-wide callback, so it also applies to any HttpWebRequest made
 		// later.

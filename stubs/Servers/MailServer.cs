@@ -1,4 +1,4 @@
-// Stand-in for the mail submission server that StravaMailService.sendMailCoroutine reaches:
+// Stand-in for the mail submission server that StravaMailService.envoyerMail reaches:
 // auth.smtp.1and1.fr, port 587, STARTTLS then AUTH (PLAIN or LOGIN) with the account
 // "workouts@fitness-games.example". Built on the SmtpServer package; MimeKit parses what it receives.
 // Each message is kept in Store.Mails and written to <DataFolder>/mail as an .eml file, with its
