@@ -255,20 +255,20 @@ public class Preferences
     public static float speedToPower(float valeurSpeed)
     {
 		float poids = 70.0f;
-        float maVitesse;
+        float maPuissance;
 
         // Below 1.7 in the *3.6 scale, power is forced to zero. Above it the linear formula
         // applies, with the same fixed 70 weight as powerToSpeed.
         if(valeurSpeed*3.6f > 1.7f)
         {
-			maVitesse = ((valeurSpeed*3.6f*3.5f/1000.0f*poids - 0.435f)/0.01141f);
+			maPuissance = ((valeurSpeed*3.6f*3.5f/1000.0f*poids - 0.435f)/0.01141f);
         }
         else
         {
-            maVitesse = 0;
+            maPuissance = 0;
         }
 
-        return maVitesse;
+        return maPuissance;
 
     }
 

@@ -54,11 +54,7 @@ public class sauvegarderFIT : MonoBehaviour {
             // For these stride types speed is converted into a power estimate, and below 1.7 km/h
             // it is recorded as 0.
             if(_antStride.strideType == 5 || _antStride.strideType == 6 || _antStride.strideType == 8 || _antStride.strideType == 9) {
-                if (speed * 3.6f > 1.7f) {
-                    speed = ((speed * 3.6f * 3.5f / 1000) * 70 - 0.435f) / 0.01141f;// as velocity is in meters per second convert to km per hour, * 3.6f
-                } else {
-                    speed = 0;
-                }
+                speed = Preferences.speedToPower(speed);
             }
 
             // Distance is stored divided by 3; riding mode scales it back by 2.5 when encoding.
@@ -106,8 +102,7 @@ public class sauvegarderFIT : MonoBehaviour {
         Enregistrement[] enregistrements = activite.ToArray();
 
         Dynastream.Fit.DateTime dt;
-        System.DateTime orginalDateTime = System.DateTime.Now;
-        System.DateTime dtNoMiliSecs = orginalDateTime;
+        System.DateTime maintenant = System.DateTime.Now;
         // Each race overwrites the same file.
         string filename = (Application.persistentDataPath + "/Activity1.fit");
         FileStream fitDest = new FileStream(filename, FileMode.Create, FileAccess.ReadWrite, FileShare.Read);
@@ -119,7 +114,7 @@ public class sauvegarderFIT : MonoBehaviour {
             dt = enregistrements[0].dtime;
         } else {
             // With no samples, the reference time is one hour before now.
-            dt = new Dynastream.Fit.DateTime(new Dynastream.Fit.DateTime(dtNoMiliSecs).GetTimeStamp() - 3600);
+            dt = new Dynastream.Fit.DateTime(new Dynastream.Fit.DateTime(maintenant).GetTimeStamp() - 3600);
         }
 
         // Generate necessary FIT messages 
