@@ -20,31 +20,31 @@ public class Enregistrement
 
     }
 
-    public Enregistrement(uint g, float f, int freq)
+    public Enregistrement(uint horodatage, float dist, int freq)
     {
-        timestamp = g;
-        dtime = new Dynastream.Fit.DateTime(g);
-        distance = f;
+        timestamp = horodatage;
+        dtime = new Dynastream.Fit.DateTime(horodatage);
+        distance = dist;
         frequenceCardiaque = (short)freq;
         speed = 0;
     }
-    public Enregistrement(Dynastream.Fit.DateTime dt, float f, int freq)
+    public Enregistrement(Dynastream.Fit.DateTime dt, float dist, int freq)
     {
         dtime = dt;
         timestamp = dt.GetTimeStamp();
-        distance = f;
+        distance = dist;
         frequenceCardiaque = (short)freq;
         speed = 0;
     }
-    public Enregistrement(Dynastream.Fit.DateTime dt, float f, int freq,float v)
+    public Enregistrement(Dynastream.Fit.DateTime dt, float dist, int freq,float vitesse)
     {
         dtime = dt;
         timestamp = dt.GetTimeStamp();
-        distance = f;
+        distance = dist;
         frequenceCardiaque = (short)freq;
-        if (v >=0 && v < 4096f)
+        if (vitesse >=0 && vitesse < 4096f)
         {
-            speed = v;
+            speed = vitesse;
         }
         else
         {
