@@ -879,7 +879,7 @@ public class MainMenuControl : MonoBehaviour
     private void Update()
     {
         // While the button is visible, it hides itself as soon as a real stride sensor connects.
-        if (PlayWithoutSensorButton.GetActive())
+        if (PlayWithoutSensorButton.activeSelf)
         {
             if (ant_stride == null)
             {

@@ -371,7 +371,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 
 	public void askForLocationPermission(){
 		List< AMM_ManifestPermission > l_ManifestPermissions = new List<AMM_ManifestPermission>();
-		l_ManifestPermissions.Add(AMM_ManifestPermission.Access_Fine_Location);
+		l_ManifestPermissions.Add(AMM_ManifestPermission.ACCESS_FINE_LOCATION);
 		AN_ActivityCompat.RequestPermissions(l_ManifestPermissions.ToArray(),
 			delegate(AN_PermissionsRequestResult result) {
 				foreach(AN_PermissionsRequestResponce responce in result.GrantResults) {
@@ -435,7 +435,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 				return;
 			}
 
-			if ( !Preferences.sensorUtiliseBle () || AN_ActivityCompat.CheckSelfPermission (AMM_ManifestPermission.Access_Fine_Location).Equals (AN_PackageManager.PermissionState.PERMISSION_GRANTED)) {
+			if ( !Preferences.sensorUtiliseBle () || AN_ActivityCompat.CheckSelfPermission (AMM_ManifestPermission.ACCESS_FINE_LOCATION).Equals (AN_PackageManager.PermissionState.Granted)) {
 				RetainedUserPicksScript.Instance.multiplayerGame = false;
 				niveauACharger = Preferences.Instance.levelType+Preferences.Instance.levelDistance;
 

@@ -36,12 +36,11 @@ namespace SA.Android.Widget
 
 namespace SA.Android.Manifest
 {
-    /// <summary>Android manifest permissions. Access_Fine_Location is a second name of ACCESS_FINE_LOCATION.</summary>
+    /// <summary>Android manifest permissions.</summary>
     public enum AMM_ManifestPermission
     {
         ACCESS_COARSE_LOCATION,
-        ACCESS_FINE_LOCATION,
-        Access_Fine_Location = ACCESS_FINE_LOCATION
+        ACCESS_FINE_LOCATION
     }
 }
 
@@ -63,12 +62,11 @@ namespace SA.Android.Content.Pm
     /// <summary>The phone's package manager: the ANT Radio Service and the ANT+ Plugins Service are installed, nothing else the game asks for.</summary>
     public class AN_PackageManager
     {
-        /// <summary>Permission states, with Android's values. PERMISSION_GRANTED is a second name of Granted.</summary>
+        /// <summary>Permission states, with Android's values.</summary>
         public enum PermissionState
         {
             Denied = -1,
-            Granted = 0,
-            PERMISSION_GRANTED = Granted
+            Granted = 0
         }
 
         public const int GET_ACTIVITIES = 1;
