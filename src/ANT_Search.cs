@@ -42,9 +42,10 @@ public class ANT_Search : MonoBehaviour
 
     void Start()
     {
-        // When multiplayerSensorStatus is 2 nothing is initialised, so receveur and jcReceveur
-        // stay null and FixedUpdate and the scan calls do nothing until initialisation runs.
-        if (Preferences.Instance.multiplayerSensorStatus != 2)
+        // When multiplayerSensorStatus is SENSOR_CHECKED nothing is initialised, so receveur and
+        // jcReceveur stay null and FixedUpdate and the scan calls do nothing until initialisation
+        // runs.
+        if (Preferences.Instance.multiplayerSensorStatus != Preferences.SENSOR_CHECKED)
         {
             // Both IDs start at 0 and are passed as strings to the ANT receiver's createInstance.
             this.numIdHR = 0;

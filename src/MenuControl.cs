@@ -360,7 +360,7 @@ private static int notifyVariable = Animator.StringToHash("Notify");
 	}
 
     public void majStatusSensor() {
-        if (Preferences.Instance.multiplayerSensorStatus == 2)
+        if (Preferences.Instance.multiplayerSensorStatus == Preferences.SENSOR_CHECKED)
             sensorCheckStatus.text = "Connected";
     }
     public void infoJunyLocked() {
@@ -1226,7 +1226,7 @@ private static int notifyVariable = Animator.StringToHash("Notify");
     /// </summary>
     public void majSensorCheckInfo() {
         switch (Preferences.Instance.multiplayerSensorStatus) {
-            case 2:
+            case Preferences.SENSOR_CHECKED:
                 sensorCheckStatus.text = "Connected";
                 break;
             case 0:

@@ -112,7 +112,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 		AN_PackageManager manager = mainActivity.GetPackageManager();
 
 		AN_PackageInfo info = manager.GetPackageInfo(
-			"com.dsi.ant.service.socket", AN_PackageManager.GET_ACTIVITIES);
+			Preferences.PACKAGE_ANTRADIO, AN_PackageManager.GET_ACTIVITIES);
 
 		if (info !=  null) {
 			UnityEngine.Debug.Log("ANT Radio installed");
@@ -122,7 +122,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 			PlayerPrefs.SetInt( "ArcadeANTRadioInstalled", 0);
 		}
 
-		AN_PackageInfo info2 = manager.GetPackageInfo("com.dsi.ant.usbservice", AN_PackageManager.GET_ACTIVITIES);
+		AN_PackageInfo info2 = manager.GetPackageInfo(Preferences.PACKAGE_ANTUSB, AN_PackageManager.GET_ACTIVITIES);
 
 		if (info2 !=  null) {
 			UnityEngine.Debug.Log("ANT USB installed");
@@ -131,7 +131,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 			PlayerPrefs.SetInt ("ArcadeANTUSBInstalled", 0);
 		}
 
-		AN_PackageInfo info3 = manager.GetPackageInfo("com.dsi.ant.plugins.antplus", AN_PackageManager.GET_ACTIVITIES);
+		AN_PackageInfo info3 = manager.GetPackageInfo(Preferences.PACKAGE_ANTPLUGIN_SERVICE, AN_PackageManager.GET_ACTIVITIES);
 
 		if (info3 !=  null) {
 			UnityEngine.Debug.Log("ANT Plugin installed");
@@ -165,7 +165,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 		
 		float versionOnline = float.Parse(w.text, System.Globalization.CultureInfo.InvariantCulture);
 
-		if (versionOnline > 5.0f) {
+		if (versionOnline > Preferences.VERSION) {
 			this.GetComponent<MenuControl>().showDownloadPanel();
 			Preferences.Instance.versionUpToDate = false;	
 		}
@@ -530,7 +530,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 				this.GetComponent<MenuControl>().showMultiplayerRoomsPanel();
 			} else {
 				if (PlayerPrefs.GetInt ("strideType", 7) == 11) {
-					Preferences.Instance.multiplayerSensorStatus = 2;
+					Preferences.Instance.multiplayerSensorStatus = Preferences.SENSOR_CHECKED;
 					GameObject.Find ("Interface").GetComponent<NavigationMenuPrincipal> ().OnMultiplayerSensorChecked ();
 				}
 				if (Preferences.Instance.userLoggedIn) {
@@ -555,7 +555,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 	}
 
 	public void OnMultiplayerSensorChecked(){
-		if (Preferences.Instance.multiplayerSensorStatus == 2) {
+		if (Preferences.Instance.multiplayerSensorStatus == Preferences.SENSOR_CHECKED) {
 			GetComponent<MenuControl>().hideSensorCheckPanel();
 
 			UnityEngine.Debug.Log("Before Entered nickname...");

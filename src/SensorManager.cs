@@ -465,7 +465,7 @@ public class SensorManager : MonoBehaviour
 
     public void capteurTrouve()
     {
-        Preferences.Instance.multiplayerSensorStatus = 2;
+        Preferences.Instance.multiplayerSensorStatus = Preferences.SENSOR_CHECKED;
         if (GameObject.Find("Interface").GetComponent<MenuControl>() != null) GameObject.Find("Interface").GetComponent<MenuControl>().majSensorCheckInfo();
         GameObject interfaceG = GameObject.Find("Interface");
         if (interfaceG != null)

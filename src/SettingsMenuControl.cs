@@ -108,16 +108,16 @@ public class SettingsMenuControl: MonoBehaviour {
     /// </summary>
     public void hideAllPanels() {
         switch(selectedPanel) {
-            case 1:
+            case SENSOR_PANEL:
                 hideSensorPanel();
                 break;
-            case 2:
+            case HR_FLIC_PANEL:
                 hideHRFlicPanel();
                 break;
-            case 3:
+            case UPLOAD_PANEL:
                 hideUploadPanel();
                 break;
-            case 4:
+            case USERS_PANEL:
                 hideUsersPanel();
                 break;
         }
@@ -252,7 +252,7 @@ public class SettingsMenuControl: MonoBehaviour {
     /// </summary>
     public void updateANTstatus() {
         SA.Android.Content.Pm.AN_PackageManager pm = SA.Android.App.AN_MainActivity.Instance.GetPackageManager();
-        SA.Android.Content.Pm.AN_PackageInfo antRadio =  pm.GetPackageInfo("com.dsi.ant.service.socket", SA.Android.Content.Pm.AN_PackageManager.GET_ACTIVITIES);
+        SA.Android.Content.Pm.AN_PackageInfo antRadio =  pm.GetPackageInfo(Preferences.PACKAGE_ANTRADIO, SA.Android.Content.Pm.AN_PackageManager.GET_ACTIVITIES);
         if(antRadio != null) {
             Debug.Log("ANT Radio installed");
             PlayerPrefs.SetInt("ArcadeANTRadioInstalled", 1);
@@ -262,7 +262,7 @@ public class SettingsMenuControl: MonoBehaviour {
             setAppNotInstalled(antRadioTextStatus);
         }
 
-        SA.Android.Content.Pm.AN_PackageInfo antUSB =  pm.GetPackageInfo("com.dsi.ant.usbservice", SA.Android.Content.Pm.AN_PackageManager.GET_ACTIVITIES);
+        SA.Android.Content.Pm.AN_PackageInfo antUSB =  pm.GetPackageInfo(Preferences.PACKAGE_ANTUSB, SA.Android.Content.Pm.AN_PackageManager.GET_ACTIVITIES);
         if(antUSB != null) {
             Debug.Log("ANT USB installed");
             setAppOk(antUSBTextStatus);
@@ -273,7 +273,7 @@ public class SettingsMenuControl: MonoBehaviour {
             setAppNotInstalled(antUSBTextStatus);
         }
 
-        SA.Android.Content.Pm.AN_PackageInfo antPlugin =  pm.GetPackageInfo("com.dsi.ant.plugins.antplus", SA.Android.Content.Pm.AN_PackageManager.GET_ACTIVITIES);
+        SA.Android.Content.Pm.AN_PackageInfo antPlugin =  pm.GetPackageInfo(Preferences.PACKAGE_ANTPLUGIN_SERVICE, SA.Android.Content.Pm.AN_PackageManager.GET_ACTIVITIES);
         if(antPlugin != null) {
             Debug.Log("ANT Plugin installed");
             PlayerPrefs.SetInt("ArcadeANTPluginInstalled", 1);
@@ -290,7 +290,7 @@ public class SettingsMenuControl: MonoBehaviour {
     /// </summary>
     public void updateFlicStatus() {
         SA.Android.Content.Pm.AN_PackageManager pm = SA.Android.App.AN_MainActivity.Instance.GetPackageManager();
-        SA.Android.Content.Pm.AN_PackageInfo flicApp =  pm.GetPackageInfo("io.flic.app", SA.Android.Content.Pm.AN_PackageManager.GET_ACTIVITIES);
+        SA.Android.Content.Pm.AN_PackageInfo flicApp =  pm.GetPackageInfo(Preferences.PACKAGE_FLIC, SA.Android.Content.Pm.AN_PackageManager.GET_ACTIVITIES);
         if(flicApp != null) {
             PlayerPrefs.SetInt("ArcadeFlicInstalled", 1);
             

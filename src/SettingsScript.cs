@@ -648,7 +648,7 @@ public class SettingsScript : MonoBehaviour
         SA.Android.Content.Pm.AN_PackageManager manager = SA.Android.App.AN_MainActivity.Instance.GetPackageManager();
 
         // Check for radio service
-        SA.Android.Content.Pm.AN_PackageInfo info = manager.GetPackageInfo("com.dsi.ant.service.socket", SA.Android.Content.Pm.AN_PackageManager.GET_ACTIVITIES);
+        SA.Android.Content.Pm.AN_PackageInfo info = manager.GetPackageInfo(Preferences.PACKAGE_ANTRADIO, SA.Android.Content.Pm.AN_PackageManager.GET_ACTIVITIES);
 
         if (info != null)
         {
@@ -663,7 +663,7 @@ public class SettingsScript : MonoBehaviour
         }
 
         // Check for usb service
-        SA.Android.Content.Pm.AN_PackageInfo infoUSB = manager.GetPackageInfo("com.dsi.ant.usbservice", SA.Android.Content.Pm.AN_PackageManager.GET_ACTIVITIES);
+        SA.Android.Content.Pm.AN_PackageInfo infoUSB = manager.GetPackageInfo(Preferences.PACKAGE_ANTUSB, SA.Android.Content.Pm.AN_PackageManager.GET_ACTIVITIES);
 
         if (infoUSB != null)
         {
@@ -678,7 +678,7 @@ public class SettingsScript : MonoBehaviour
         }
 
         // Check for antplus plugin
-        SA.Android.Content.Pm.AN_PackageInfo info2 = manager.GetPackageInfo("com.dsi.ant.plugins.antplus", SA.Android.Content.Pm.AN_PackageManager.GET_ACTIVITIES);
+        SA.Android.Content.Pm.AN_PackageInfo info2 = manager.GetPackageInfo(Preferences.PACKAGE_ANTPLUGIN_SERVICE, SA.Android.Content.Pm.AN_PackageManager.GET_ACTIVITIES);
 
         if (info2 != null)
         {
