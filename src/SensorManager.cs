@@ -650,28 +650,28 @@ public class SensorManager : MonoBehaviour
             if (this.strideType == 3)
             {
                 this.valeurHR = this.jcReceveur.GetStatic<int>("hr");
-                int nbJumpLocal = this.jcReceveur.GetStatic<int>("nbJump");
+                int compteur = this.jcReceveur.GetStatic<int>("nbJump");
                 // The counters only trigger on an increase; a decrease, such as a device reset, is
                 // just taken as the new baseline.
-                if (nbJumpLocal > this.nbJump)
+                if (compteur > this.nbJump)
                 {
                     if (this.gameObject.tag.Equals("Player")) this.GetComponent<PlayerExtras>().onJump();
-                    this.nbJump = nbJumpLocal;
+                    this.nbJump = compteur;
                 }
-                if (nbJumpLocal < this.nbJump)
+                if (compteur < this.nbJump)
                 {
-                    this.nbJump = nbJumpLocal;
+                    this.nbJump = compteur;
                 }
 
-                nbJumpLocal = this.jcReceveur.GetStatic<int>("nbReverse");
-                if (nbJumpLocal > this.nbReverse)
+                compteur = this.jcReceveur.GetStatic<int>("nbReverse");
+                if (compteur > this.nbReverse)
                 {
                     if (this.gameObject.tag.Equals("Player")) this.GetComponent<PlayerExtras>().onDemiTour();
-                    this.nbReverse = nbJumpLocal;
+                    this.nbReverse = compteur;
                 }
-                if (nbJumpLocal < this.nbReverse)
+                if (compteur < this.nbReverse)
                 {
-                    this.nbReverse = nbJumpLocal;
+                    this.nbReverse = compteur;
                 }
 
             }
@@ -761,14 +761,14 @@ public class SensorManager : MonoBehaviour
             {
                 // Converts m/s to km/h with one decimal. Example: 2.78 m/s gives Round(100.08)/10
                 // = 10.0 km/h, and the text is cut to 4 characters.
-                float vSpeedmtominutetokm = Mathf.Round(36f * this.valeurSpeed) / 10f;
-                if (vSpeedmtominutetokm.ToString().Length > 4)
+                float vitesseKmh = Mathf.Round(36f * this.valeurSpeed) / 10f;
+                if (vitesseKmh.ToString().Length > 4)
                 {
-                    GameObject.FindGameObjectWithTag("SpeedIndicator").GetComponent<Text>().text = vSpeedmtominutetokm.ToString().Substring(0, 4);
+                    GameObject.FindGameObjectWithTag("SpeedIndicator").GetComponent<Text>().text = vitesseKmh.ToString().Substring(0, 4);
                 }
                 else
                 {
-                    GameObject.FindGameObjectWithTag("SpeedIndicator").GetComponent<Text>().text = "" + vSpeedmtominutetokm;
+                    GameObject.FindGameObjectWithTag("SpeedIndicator").GetComponent<Text>().text = "" + vitesseKmh;
                 }
             }
             else
