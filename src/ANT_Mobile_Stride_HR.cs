@@ -611,11 +611,11 @@ public class ANT_Mobile_Stride_HR : MonoBehaviour
                     // A slope of 30 maps to the full range between default and max. With default
                     // 20 and max 60, a slope of 15 gives 15/30*40 = 20. With min 0, a slope of -15
                     // gives -15/30*20 = -10.
-                    resValue = ((float)mop.pente / 30) * (defaultMaxResitanceTrainer - defaultResitanceTrainer);
+                    resValue = (mop.pente / 30) * (defaultMaxResitanceTrainer - defaultResitanceTrainer);
                 }
                 else
                 {
-                    resValue = ((float)mop.pente / 30) * (defaultResitanceTrainer - defaultMinResitanceTrainer);
+                    resValue = (mop.pente / 30) * (defaultResitanceTrainer - defaultMinResitanceTrainer);
                 }
                 // The offset is kept between -default and max-default, so with default 20 and max
                 // 60 it stays within -20..40.

@@ -10,14 +10,12 @@ public class InfoStartButton : MonoBehaviour {
     public void onSetInfo1Min()
     {
         // Requires an active object named "Interface" that has a PUNMenu. Otherwise this throws.
-        GameObject obj = GameObject.Find("Interface");
-        obj.GetComponent<PUNMenu>().onSet1MinStart();
+        GameObject.Find("Interface").GetComponent<PUNMenu>().onSet1MinStart();
     }
 
     public void onSetInfo5Min()
     {
-        GameObject obj = GameObject.Find("Interface");
-        obj.GetComponent<PUNMenu>().onSet5MinStart();
+        GameObject.Find("Interface").GetComponent<PUNMenu>().onSet5MinStart();
     }
 
     // Update is called once per frame

@@ -212,7 +212,7 @@ public class MainMenuControl : MonoBehaviour
             StartCoroutine(selectSelectable(finJeuDefaultButton));
         }
 
-        if (RetainedUserPicksScript.Instance.multiplayerGame == true)
+        if (RetainedUserPicksScript.Instance.multiplayerGame)
         {
             Scene scene = SceneManager.GetActiveScene();
             Answers.LogLevelEnd(scene.name + "M");
@@ -375,7 +375,7 @@ public class MainMenuControl : MonoBehaviour
             ToggleUTurnPanel();
             if (uturnDefaultButton != null && boutonUTurn != null)
             {
-                if (ant_stride.strideType == 4 && ant_stride.moonRunTrouve == true)
+                if (ant_stride.strideType == 4 && ant_stride.moonRunTrouve)
                 {
                     boutonUTurn.SetActive(true);
                 }
@@ -440,7 +440,7 @@ public class MainMenuControl : MonoBehaviour
     {
         // Runners enter a 1-hour speed in km/h instead of a power. saveRun1h turns it back into an
         // FTP value.
-        if (Preferences.Instance.ridingMode == true)
+        if (Preferences.Instance.ridingMode)
         {
             showFTPPanel();
         }
@@ -817,7 +817,7 @@ public class MainMenuControl : MonoBehaviour
     public void quitterPourDeVrai()
     {
         Debug.Log("Dans quitter pour de vrai");
-        if (RetainedUserPicksScript.Instance.multiplayerGame == true)
+        if (RetainedUserPicksScript.Instance.multiplayerGame)
         {
             // In multiplayer the room is left and the connection closed before the menu scene
             // loads through Photon.

@@ -192,8 +192,8 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 			authetificationEnCours = false;
 			
 			if (success) {
-				UnityEngine.Debug.Log("Silently signed in! Welcome " + (((UnityEngine.SocialPlatforms.IUserProfile)GooglePlayGames.PlayGamesPlatform.Instance.localUser).userName) );
-				Preferences.Instance.playerName = ((UnityEngine.SocialPlatforms.IUserProfile)GooglePlayGames.PlayGamesPlatform.Instance.localUser).userName;
+				UnityEngine.Debug.Log("Silently signed in! Welcome " + GooglePlayGames.PlayGamesPlatform.Instance.localUser.userName);
+				Preferences.Instance.playerName = GooglePlayGames.PlayGamesPlatform.Instance.localUser.userName;
 				Preferences.Instance.googleConnected = true;
 
 				this.GetComponent<MenuControl>().setClientGreenLed();
@@ -469,9 +469,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 
 		AndroidJavaClass configClass = new AndroidJavaClass ("android.content.res.Configuration");
 		int UI_MODE_TYPE_TELEVISION = configClass.GetStatic<int>("UI_MODE_TYPE_TELEVISION");
-		bool estSurAndroidTV = UI_MODE_TYPE_TELEVISION == modeType;
-
-		return estSurAndroidTV;
+		return UI_MODE_TYPE_TELEVISION == modeType;
 	}
 
 	public void onFacebookPageLoad(){
@@ -588,7 +586,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 	}
 		
 	public void onStatisticsView() {
-		((GooglePlayGames.PlayGamesPlatform)(object)Social.Active).ShowLeaderboardUI ("LEADERBOARD_ID");
+		((GooglePlayGames.PlayGamesPlatform)Social.Active).ShowLeaderboardUI ("LEADERBOARD_ID");
 	}
 
 	public void resetUserAccount(){
@@ -671,7 +669,7 @@ public class NavigationMenuPrincipal : MonoBehaviour, MPLobbyListener
 			wantToStayOffline = false;
 			mAuthenticating = false;
 		} else {
-			((GooglePlayGames.PlayGamesPlatform)(object)Social.Active).SignOut();
+			((GooglePlayGames.PlayGamesPlatform)Social.Active).SignOut();
 			this.GetComponent<MenuControl>().afficheInfo("Successfully signed out !");
 
 			resetAccount ();

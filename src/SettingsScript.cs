@@ -135,7 +135,7 @@ public class SettingsScript : MonoBehaviour
     public void increaseFTP()
     {
 
-        if (Preferences.Instance.ridingMode == true)
+        if (Preferences.Instance.ridingMode)
         {
             ftpTxt.text = (float.Parse(ftpTxt.text) + 10f).ToString();
         }
@@ -152,7 +152,7 @@ public class SettingsScript : MonoBehaviour
     public void decreaseFTP()
     {
 
-        if (Preferences.Instance.ridingMode == true)
+        if (Preferences.Instance.ridingMode)
         {
             ftpTxt.text = (float.Parse(ftpTxt.text) - 10f).ToString();
         }
@@ -494,18 +494,18 @@ public class SettingsScript : MonoBehaviour
         PlayerPrefs.SetInt("ArcadeRunningSettings", 1);
         PlayerPrefs.SetString("flicButtonId", buttonId);
         PlayerPrefs.SetString("mailAdress", mailAdress);
-        PlayerPrefs.SetInt("mailAuto", mailAuto == false ? 0 : 1);
-        PlayerPrefs.SetInt("stravaAuto", stravaAuto == false ? 0 : 1);
+        PlayerPrefs.SetInt("mailAuto", mailAuto ? 1 : 0);
+        PlayerPrefs.SetInt("stravaAuto", stravaAuto ? 1 : 0);
         PlayerPrefs.SetString("nomBouton", nomBouton);
-        PlayerPrefs.SetInt("flicButtonActive", flicButtonActive == false ? 0 : 1);
-        PlayerPrefs.SetInt("HRActive", HRActive == false ? 0 : 1);
+        PlayerPrefs.SetInt("flicButtonActive", flicButtonActive ? 1 : 0);
+        PlayerPrefs.SetInt("HRActive", HRActive ? 1 : 0);
         PlayerPrefs.SetInt("strideType", strideTypeDropDown.value);
         // 1 means cycling and 0 means running. ridingMode is kept in step for the FTP helpers that
         // read it.
-        PlayerPrefs.SetInt("playingMode", cycling.isOn == false ? 0 : 1);
-        Preferences.Instance.ridingMode = cycling.isOn == false ? false : true;
+        PlayerPrefs.SetInt("playingMode", cycling.isOn ? 1 : 0);
+        Preferences.Instance.ridingMode = cycling.isOn;
         PlayerPrefs.SetInt("selectedPlayer", selectedPlayer);
-        PlayerPrefs.SetInt("askForPlayerSelection", askForPlayerSelectionOn.isOn == false ? 0 : 1);
+        PlayerPrefs.SetInt("askForPlayerSelection", askForPlayerSelectionOn.isOn ? 1 : 0);
         PlayerPrefs.SetInt("AILevel", AILevel);
 
         try
@@ -515,7 +515,7 @@ public class SettingsScript : MonoBehaviour
             // stored value is kept.
             float FTP = float.Parse(ftpTxt.text);
 
-            if (cycling.isOn == true)
+            if (cycling.isOn)
             {
                 PlayerPrefs.SetFloat("FTPValue", FTP);
             }
@@ -529,7 +529,7 @@ public class SettingsScript : MonoBehaviour
             Debug.Log("Unable to convert FTP in float value");
         }
 
-        PlayerPrefs.SetInt("isTrainingModeOn", trainingModeOn.isOn == false ? 0 : 1);
+        PlayerPrefs.SetInt("isTrainingModeOn", trainingModeOn.isOn ? 1 : 0);
 
         GameObject.Find("Interface").GetComponent<MenuControl>().majPlayingModeIcone();
 
@@ -566,7 +566,7 @@ public class SettingsScript : MonoBehaviour
     {
        
 
-        if (Preferences.Instance.ridingMode == true)
+        if (Preferences.Instance.ridingMode)
         {
             labelFTP.text = "FTP (power for 1h)";
 
@@ -799,7 +799,7 @@ public class SettingsScript : MonoBehaviour
         }
         try
         {
-            mailAuto = PlayerPrefs.GetInt("mailAuto") == 1 ? true : false;
+            mailAuto = PlayerPrefs.GetInt("mailAuto") == 1;
         }
         catch
         {
@@ -807,7 +807,7 @@ public class SettingsScript : MonoBehaviour
         }
         try
         {
-            stravaAuto = PlayerPrefs.GetInt("stravaAuto") == 1 ? true : false;
+            stravaAuto = PlayerPrefs.GetInt("stravaAuto") == 1;
         }
         catch
         {
@@ -815,7 +815,7 @@ public class SettingsScript : MonoBehaviour
         }
         try
         {
-            flicButtonActive = PlayerPrefs.GetInt("flicButtonActive") == 1 ? true : false;
+            flicButtonActive = PlayerPrefs.GetInt("flicButtonActive") == 1;
         }
         catch
         {
@@ -823,7 +823,7 @@ public class SettingsScript : MonoBehaviour
         }
         try
         {
-            HRActive = PlayerPrefs.GetInt("HRActive") == 1 ? true : false;
+            HRActive = PlayerPrefs.GetInt("HRActive") == 1;
         }
         catch
         {
@@ -851,20 +851,20 @@ public class SettingsScript : MonoBehaviour
         flicOff.isOn = !flicButtonActive;
         buttonName.text = nomBouton;
         // Both toggles are set from playingMode. Any value other than 0 or 1 leaves both off.
-        running.isOn = (PlayerPrefs.GetInt("playingMode", 0) == 0) ? true : false;
+        running.isOn = PlayerPrefs.GetInt("playingMode", 0) == 0;
         Debug.Log("Playing mode " + PlayerPrefs.GetInt("playingMode", 0));
-        cycling.isOn = (PlayerPrefs.GetInt("playingMode", 0) == 1) ? true : false;
+        cycling.isOn = PlayerPrefs.GetInt("playingMode", 0) == 1;
         strideTypeDropDown.value = strideType;
         strideTypeDropDown.RefreshShownValue();
 
         // Training mode is on when the key has never been saved.
-        trainingModeIsOn = PlayerPrefs.GetInt("isTrainingModeOn", 1) == 1 ? true : false;
+        trainingModeIsOn = PlayerPrefs.GetInt("isTrainingModeOn", 1) == 1;
         FTPPower = PlayerPrefs.GetFloat("FTPValue", Preferences.FTPDefaultValue);
         trainingModeOn.isOn = trainingModeIsOn;
         trainingModeOff.isOn = !trainingModeIsOn;
 
         // The toggle was just set from playingMode, so it chooses power or km/h for the field.
-        if (cycling.isOn == true)
+        if (cycling.isOn)
         {
             ftpTxt.text = FTPPower.ToString();
         }
@@ -881,7 +881,7 @@ public class SettingsScript : MonoBehaviour
         AILevel = PlayerPrefs.GetInt("AILevel", 3);
         majAILevelSelectors();
 
-        askNameIsOn = PlayerPrefs.GetInt("askForPlayerSelection", 0) == 1 ? true : false;
+        askNameIsOn = PlayerPrefs.GetInt("askForPlayerSelection", 0) == 1;
         askForPlayerSelectionOn.isOn = askNameIsOn;
         askForPlayerSelectionOff.isOn = !askNameIsOn;
 
