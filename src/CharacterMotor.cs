@@ -227,20 +227,17 @@ public class CharacterMotor : AbstractBehaviour
     /// </summary>
     public Vector3 GetDirection(float t)
     {
-        Vector3 tan = new Vector3();
         float currentT;
         if (t < 1f)
         {
             currentT = 1f - t;
-            tan = currentT * (path.P1 - path.targets[path.currentWaypoint].position) + t * (path.targets[path.nextWaypoint].position - path.P1);
-            return tan;
+            return currentT * (path.P1 - path.targets[path.currentWaypoint].position) + t * (path.targets[path.nextWaypoint].position - path.P1);
         }
         else
         {
             currentT = 2f - t;
             float nextT = t - 1f;
-            tan = currentT * (path.P3 - path.targets[path.nextWaypoint].position) + nextT * (path.targets[path.nextNextWaypoint].position - path.P3);
-            return tan;
+            return currentT * (path.P3 - path.targets[path.nextWaypoint].position) + nextT * (path.targets[path.nextNextWaypoint].position - path.P3);
         }
     }
 
@@ -523,9 +520,8 @@ public class CharacterMotor : AbstractBehaviour
             movement.movementSpeed = 0;
         }
 
-        Vector3 movement_dir = (1f / Time.fixedDeltaTime) * (path.splinePosition - path.oldSplinePosition);
         // Only the current horizontal velocity is used as the measured speed.
-        movement_dir = m_Rigidbody.velocity;
+        Vector3 movement_dir = m_Rigidbody.velocity;
         movement_dir.y = 0;
 
         RaycastHit tiltCheck;

@@ -129,7 +129,7 @@ public class MoveOnPath : MonoBehaviour {
                 t = (float)i / nbPointsEntreWaypoints;
                 t0 = 1f - t;
                 // Quadratic Bezier: (1-t)²P0 + 2t(1-t)P1 + t²P2.
-                pointsEntreWaypoints[nbPointsEntreWaypoints + i] = t0 * t0 * P0 + 2f * t * t0 * P1 + t * t * P2; ;
+                pointsEntreWaypoints[nbPointsEntreWaypoints + i] = t0 * t0 * P0 + 2f * t * t0 * P1 + t * t * P2;
             }
 
         }
@@ -151,7 +151,6 @@ public class MoveOnPath : MonoBehaviour {
 
                 t = (float)i / nbPointsEntreWaypoints;
                 t0 = 1f - t;
-                ;
                 pointsEntreWaypoints[2 * nbPointsEntreWaypoints + i] = t0 * t0 * P2 + 2f * t * t0 * P3 + t * t * P4;
             }
         }
@@ -167,7 +166,6 @@ public class MoveOnPath : MonoBehaviour {
     //le pt le plus proche appartient au segment actuel: -si le waypoint n'est pas le dernier, on se place dans le calcul du t comme dans le calcul précédent
     // -si le waypoint est le dernier, on prend le prochain segment dans le sens du parcours 
     public float GetTValue() {
-        Vector3 curPos = new Vector3(0f, 0f, 0f);
         // The search starts at the last closest index i0, so the nearest sample is only looked for
         // from there onward.
         float D = GetDstToPath(i0);
@@ -254,9 +252,6 @@ public class MoveOnPath : MonoBehaviour {
     /// control point.
     /// </summary>
     public Vector3 GetPoint(float t) {
-        Vector3 segment = targets[nextWaypoint].position - targets[currentWaypoint].position;
-        segment.y = 0;
-
         float square_complement = 1f-t;
         return square_complement * square_complement * targets[currentWaypoint].position + 2f * t * square_complement* P1 + t * t * targets[nextWaypoint].position;
     
@@ -264,11 +259,8 @@ public class MoveOnPath : MonoBehaviour {
 
     // retourne la direction correspondant à un certain t
     public Vector3 GetDirection(float t) {
-        Vector3 direction = new Vector3();
-
             float square_complement = 1f - t;
-            direction = square_complement * ( P1- targets[currentWaypoint].position) + t * (targets[nextWaypoint].position - P1);
-            return direction;
+            return square_complement * ( P1- targets[currentWaypoint].position) + t * (targets[nextWaypoint].position - P1);
         
     }
 
@@ -330,9 +322,9 @@ public class MoveOnPath : MonoBehaviour {
         UpdateSplinePositionAndRotation();
         // Only the horizontal offset pulls the body toward the curve, so gravity and jumps keep
         // control of height.
-        Vector3 splinePos = splinePosition - myRigidbody.position;
-        splinePos.y = 0;
-        myRigidbody.AddForce(splinePos * impulse, ForceMode.Impulse);
+        Vector3 diff = splinePosition - myRigidbody.position;
+        diff.y = 0;
+        myRigidbody.AddForce(diff * impulse, ForceMode.Impulse);
         // After the pull, the body is also moved directly onto the curve horizontally, unless
         // freiner is set.
         SetToSplinePosition();
@@ -385,16 +377,10 @@ public class MoveOnPath : MonoBehaviour {
     }
 
     private void WheelTorque() {
-        Vector3 v = myRigidbody.velocity;
-        Vector3 curVelocityGlobal = transform.forward;
-        curVelocityGlobal.y = 0; //On impose que le vecteur vitesse soit uniquement dans l'axe frontal. 
-        curVelocityGlobal.Normalize();
         // The speed estimate comes from the spline point's displacement per fixed step, not from
         // the Rigidbody's velocity.
         Vector3 curVelocity = 1/Time.fixedDeltaTime * (splinePosition-oldSplinePosition);
         curVelocity.y= 0;
-        Vector3 targetVelocityGlobal = curVelocityGlobal * speed - curVelocity; // on multiplie ce vecteur (qui pointe dans la direction voulue) par une norme correspondant à la vitesse
-        targetVelocityGlobal.y = 0;
 
         float k = 10f;
         if (currentWaypoint != nextWaypoint && !freiner) {

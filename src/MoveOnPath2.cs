@@ -126,7 +126,7 @@ public class MoveOnPath2 : MonoBehaviour
             {
                 t = (float)i / nbPointsEntreWaypoints;
                 t0 = 1f - t;
-                pointsEntreWaypoints[nbPointsEntreWaypoints + i] = t0 * t0 * P0 + 2f * t * t0 * P1 + t * t * P2; ;
+                pointsEntreWaypoints[nbPointsEntreWaypoints + i] = t0 * t0 * P0 + 2f * t * t0 * P1 + t * t * P2;
             }
 
         }
@@ -153,7 +153,6 @@ public class MoveOnPath2 : MonoBehaviour
 
                 t = (float)i / nbPointsEntreWaypoints;
                 t0 = 1f - t;
-                ;
                 pointsEntreWaypoints[2 * nbPointsEntreWaypoints + i] = t0 * t0 * P2 + 2f * t * t0 * P3 + t * t * P4;
             }
         }
@@ -207,27 +206,24 @@ public class MoveOnPath2 : MonoBehaviour
         else
         {
             float t_ = 2f - t;
-            float square_complement = t - 1f;
-            return t_ * t_ * targets[nextWaypoint].position + 2f * square_complement * t_ * P3 + square_complement * square_complement * targets[nextNextWaypoint].position;
+            float t2 = t - 1f;
+            return t_ * t_ * targets[nextWaypoint].position + 2f * t2 * t_ * P3 + t2 * t2 * targets[nextNextWaypoint].position;
         }
     }
 
     // retourne la direction correspondant à un certain t
     public Vector3 GetDirection(float t)
     {
-        Vector3 direction = new Vector3();
         if (t < 1f)
         {
             float t_ = 1f - t;
-            direction = t_ * (P1 - targets[currentWaypoint].position) + t * (targets[nextWaypoint].position - P1);
-            return direction;
+            return t_ * (P1 - targets[currentWaypoint].position) + t * (targets[nextWaypoint].position - P1);
         }
         else
         {
             float t_ = 2f - t;
-            float square_complement = t - 1f;
-            direction = t_ * (P3 - targets[nextWaypoint].position) + square_complement * (targets[nextNextWaypoint].position - P3);
-            return direction;
+            float t2 = t - 1f;
+            return t_ * (P3 - targets[nextWaypoint].position) + t2 * (targets[nextNextWaypoint].position - P3);
         }
 
     }
@@ -294,9 +290,9 @@ public class MoveOnPath2 : MonoBehaviour
     void FixedUpdate()
     {
         UpdateSplinePositionAndRotation();
-        Vector3 splinePos = splinePosition - myRigidbody.position;
-        splinePos.y = 0;
-        myRigidbody.AddForce(splinePos * impulse, ForceMode.Impulse);
+        Vector3 diff = splinePosition - myRigidbody.position;
+        diff.y = 0;
+        myRigidbody.AddForce(diff * impulse, ForceMode.Impulse);
         SetToSplinePosition();
         HandcarRotation();
         WheelTorque();
@@ -354,8 +350,7 @@ public class MoveOnPath2 : MonoBehaviour
         if (isBike)
         {
             RaycastHit hit;
-            bool raycasthit = Physics.Raycast(transform.position, -Vector3.up, out hit, 100.0f);
-            if (raycasthit == true)
+            if (Physics.Raycast(transform.position, -Vector3.up, out hit, 100.0f))
             {
                 Vector3 normal = hit.normal;
                 // Pitch is set to the ground normal's angle around the vehicle's right axis, taken
@@ -383,19 +378,13 @@ public class MoveOnPath2 : MonoBehaviour
 
     private void WheelTorque()
     {
-        Vector3 curVelocityGlobal = transform.forward;
-        curVelocityGlobal.y = 0; //On impose que le vecteur vitesse soit uniquement dans l'axe frontal. 
-        curVelocityGlobal.Normalize();
         Vector3 curVelocity = 1 / Time.fixedDeltaTime * (splinePosition - oldSplinePosition);
         curVelocity.y = 0;
         Debug.Log("v : " + curVelocity.magnitude);
-        Vector3 targetVelocityGlobal = curVelocityGlobal * speed - curVelocity; // on multiplie ce vecteur (qui pointe dans la direction voulue) par une norme correspondant à la vitesse
-        targetVelocityGlobal.y = 0;
 
         RaycastHit hit;
         float smoothing = 1;
-        bool raycasthit = Physics.Raycast(transform.position, -Vector3.up, out hit, 100.0f);
-        if (raycasthit == true)
+        if (Physics.Raycast(transform.position, -Vector3.up, out hit, 100.0f))
         {
             Vector3 normal = hit.normal;
             // The slope angle is converted from degrees to radians using 3.14. For example, a
