@@ -49,7 +49,7 @@ public class ColliderManager : MonoBehaviour
 			}
 			
 			// prise d'un lapin : indication @ l'utilisateur
-			if (hit.collider.GetComponent<RabbitScript>() != null && niv.depart_donne == true && mop.joueurLocal == true)
+			if (hit.collider.GetComponent<RabbitScript>() != null && niv.depart_donne && mop.joueurLocal)
 			{
 				if (! hit.collider.GetComponent<RabbitScript>().impactPositif)
 				{
@@ -70,13 +70,13 @@ public class ColliderManager : MonoBehaviour
 			if (hit.collider.gameObject.tag == "Enemy")
 			{
 				Debug.Log("Enemy Collide");
-				if (hit.collider.GetComponent<RespawnPoint>() && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne == true)
+				if (hit.collider.GetComponent<RespawnPoint>() && GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne)
 				{
 					// compensation des -x/16 qui arrivent toujours sur le point de replacement suivant au lieu du point précédent
 					
-						if (hit.collider.GetComponent<RespawnPoint>().ennemyMobile == true) // enleve 5 metres dans un de ennemi car il se déplace de cette valeur
+						if (hit.collider.GetComponent<RespawnPoint>().ennemyMobile) // enleve 5 metres dans un de ennemi car il se déplace de cette valeur
 						{
-							if (this.GetComponent<Health>().invincibility == false)
+							if (!this.GetComponent<Health>().invincibility)
 							{						
 								this.GetComponent<Health>().respawnPoint = new Vector3(hit.collider.transform.position.x-5.0f,hit.collider.transform.position.y , this.transform.position.z);
 							}
@@ -86,9 +86,9 @@ public class ColliderManager : MonoBehaviour
 							this.GetComponent<Health>().respawnPoint = new Vector3(hit.collider.GetComponent<RespawnPoint>().point.x,hit.collider.GetComponent<RespawnPoint>().point.y,this.transform.position.z);
 						}
 					
-					if (niv.ligneDroite == true ) // idem car le compteur passe le resp vitural (mais on le respawn en mode curviligne)
+					if (niv.ligneDroite) // idem car le compteur passe le resp vitural (mais on le respawn en mode curviligne)
 					{
-						if (hit.collider.GetComponent<RespawnPoint>().ennemyMobile == true)
+						if (hit.collider.GetComponent<RespawnPoint>().ennemyMobile)
 						{
 							// pareil
 							this.GetComponent<MoveOnPath3>().respawnPoint = new Vector3(hit.collider.transform.position.x-5.0f,hit.collider.transform.position.y , this.transform.position.z);
@@ -101,7 +101,7 @@ public class ColliderManager : MonoBehaviour
 					else
 					{
 						// pas compensation
-						if (hit.collider.GetComponent<RespawnPoint>().ennemyMobile == true)
+						if (hit.collider.GetComponent<RespawnPoint>().ennemyMobile)
 						{
 							this.GetComponent<MoveOnPath3>().respawnPoint = this.transform.position;
 						}
@@ -113,7 +113,7 @@ public class ColliderManager : MonoBehaviour
 
 					this.GetComponent<MoveOnPath3>().respawn = true;
 					this.GetComponent<MoveOnPath3>().waitingTime = this.GetComponent<PlayerExtras>().kRecovery;
-					if(hit.collider.GetComponent<RespawnPoint>().ennemyMobile == true){
+					if(hit.collider.GetComponent<RespawnPoint>().ennemyMobile){
 						Destroy(hit.gameObject);
 					}
 
@@ -122,7 +122,7 @@ public class ColliderManager : MonoBehaviour
 				impactPetard impP = hit.collider.GetComponent<impactPetard>();
 				if (impP != null)
 				{
-					if (niv.depart_donne == true)
+					if (niv.depart_donne)
 					{
 						if (! RetainedUserPicksScript.Instance.multiplayerGame || PhotonNetwork.player.NickName.Equals(impP.createur))
 						{
@@ -137,7 +137,7 @@ public class ColliderManager : MonoBehaviour
 					// bonus Pétard pour le viseur
 					if (RetainedUserPicksScript.Instance.multiplayerGame
 						&& this.gameObject.tag == "Player" 
-						&& GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne == true 
+						&& GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne 
 						&& !impP.createur.Equals(PhotonNetwork.player.NickName)){
 						// Informe le tireur
 						if (! impP.impactPositif2)
@@ -148,7 +148,7 @@ public class ColliderManager : MonoBehaviour
 
 					}
 				}
-				if (GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne == true && ! this.GetComponent<Health>().invincibility)
+				if (GameObject.Find("Parametres").GetComponent<Niveau>().depart_donne && ! this.GetComponent<Health>().invincibility)
 				{
 					RespawnPoint rp = hit.collider.GetComponent<RespawnPoint>();
 					if (rp != null && rp.ennemyMobile)

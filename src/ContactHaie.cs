@@ -18,9 +18,8 @@ public class ContactHaie : MonoBehaviour
 	void OnCollisionEnter(Collision C)
 	{
 		
-		bool isactive = false;
-		isactive = C.gameObject.tag.Equals("Player");
-		if (isactive || C.gameObject.tag.Equals("OtherPlayers"))
+		bool estJoueur = C.gameObject.tag.Equals("Player");
+		if (estJoueur || C.gameObject.tag.Equals("OtherPlayers"))
 		{	
 			if (! contactComptabilise)
 			{
@@ -34,9 +33,8 @@ public class ContactHaie : MonoBehaviour
     void OnControllerColliderHit(ControllerColliderHit hit )
     {
 		Debug.Log("collider hit");
-		bool isactive = false;
-		isactive = hit.controller.gameObject.tag.Equals("Player");
-		if (isactive || hit.controller.gameObject.tag.Equals("OtherPlayers"))
+		bool estJoueur = hit.controller.gameObject.tag.Equals("Player");
+		if (estJoueur || hit.controller.gameObject.tag.Equals("OtherPlayers"))
 		{
 			if (! contactComptabilise)
 			{

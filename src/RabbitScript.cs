@@ -22,15 +22,14 @@ public class RabbitScript : MonoBehaviour {
     private void Start() {
         x0 = transform.position.x;
         x0ini = x0;
-        // Half the speed of the outward run, e.g. 400 over 2*60 s gives about 3.3 units per
-        // second.
+        // The speed of the outward run, e.g. 400 over 2*60 s gives about 3.3 units per second.
         vv = xx / (2 * temps);
         // The outward leg covers xx over 2*temps seconds.
         iTween.MoveTo(gameObject, iTween.Hash("x", x0 - xx, "time", (2 * temps), "easeType", "linear"));
     }
 
     private void OnTriggerEnter(Collider collision) {
-        if (collision.gameObject.tag == "Player" && demitoureffectue == false) {
+        if (collision.gameObject.tag == "Player" && !demitoureffectue) {
             demitoureffectue = true;
             demitour();
         }

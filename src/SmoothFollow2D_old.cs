@@ -64,7 +64,7 @@ public class SmoothFollow2D_old : MonoBehaviour
 		// Main camera picks offset and angles by the player's direction: sensDirect uses delta and
 		// eulAngle, otherwise deltaInv and eulAngleInv.
 		if (GameObject.FindGameObjectWithTag ("Player") != null && !isSecondCamera) {
-			if (GameObject.FindGameObjectWithTag ("Player").GetComponent<PlayerExtras> ().sensDirect == true) {
+			if (GameObject.FindGameObjectWithTag ("Player").GetComponent<PlayerExtras> ().sensDirect) {
 				Vector3 destination = target.position + delta;
 
 				// A smooth time of zero makes this land on the destination every frame.
