@@ -33,7 +33,6 @@ public class EnemyHealth : Health
 	public override void Knockback(Vector3? origin)
 	{
 		GetComponent<MoveOnPath3>().touched = true;
-		Vector3 vel = -transform.forward;
 		ai.state = EnemyAI.State.Damaged;
 	}
 	

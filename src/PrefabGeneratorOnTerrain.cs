@@ -35,7 +35,6 @@ public class PrefabGeneratorOnTerrain : MonoBehaviour
 			int nbAPlacer = (int)(dstTotale / averageSpacing);
 			for (int i = 0; i < nbAPlacer; i++)
 			{
-				Transform elm = this.transform;
 				float spacing = Random.Range(0f, maxSpacing - minSpacing);
 				GameObject obj = Instantiate(objets[i % objets.Length], this.transform);
 				obj.transform.position = new Vector3(lastX + minSpacing + spacing, this.transform.position.y, this.transform.position.z);
