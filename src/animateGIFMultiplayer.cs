@@ -49,8 +49,8 @@ public class animateGIFMultiplayer : MonoBehaviour
         {
             if (attenteEnCours > tempsAttente)
             {
-                // Steps by three, so with 10 sprites in frames2 it shows 3, 6, 0: the last sprites
-                // are skipped and a length under 4 never gets past 0.
+                // Steps by three, so with 10 sprites in frames2 it shows 3, 6, 9, then 0; a length
+                // under 4 never gets past 0.
                 if (currentImage >= frames2.Length - 3)
                 {
                     currentImage = 0;
