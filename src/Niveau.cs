@@ -229,7 +229,7 @@ public class Niveau : MonoBehaviour {
                 {
                     person = n + Preferences.Instance.joueurChoisi + i + 1;
                 }
-                tempJ = (GameObject)Instantiate(parametres.AIPrefabs[person], newposition, Quaternion.identity);
+                tempJ = Instantiate(parametres.AIPrefabs[person], newposition, Quaternion.identity);
                 // Numbers are 1-based and the loop below uses them as slot indices (number - 1).
                 tempJ.GetComponent<PlayerExtras>().number = i+1;
 
@@ -369,13 +369,10 @@ public class Niveau : MonoBehaviour {
 
         if (!RetainedUserPicksScript.Instance.multiplayerGame)
         {
-            Vector3 pos = new Vector3(_startingPoint.x, _startingPoint.y, -1.0f + 0 * _startingPointYOffset);
             // The local racer starts on lane 2 (the third lane), and the loop below skips i == 2
             // to leave that lane free.
-            joueurLocal = (GameObject)Instantiate(playerPrefabs[n + Preferences.Instance.joueurChoisi], waypoints[2].targets[0].position, Quaternion.identity);
-            GameObject tempJ;
+            joueurLocal = Instantiate(playerPrefabs[n + Preferences.Instance.joueurChoisi], waypoints[2].targets[0].position, Quaternion.identity);
             int person = 0;
-            pos = new Vector3(_startingPoint.x, _startingPoint.y, -5.0f - 0 * _startingPointYOffset);
             for (int i = 0; i < 6; i++)
             {
                 if (i != 2)
@@ -389,7 +386,7 @@ public class Niveau : MonoBehaviour {
                         person = n + Preferences.Instance.joueurChoisi + i + 1;
                     }
                     // AI racer i starts on lane i, so waypoints needs at least six lanes here.
-                    tempJ = (GameObject)Instantiate(AIPrefabs[person], waypoints[i].targets[0].position, Quaternion.identity);
+                    Instantiate(AIPrefabs[person], waypoints[i].targets[0].position, Quaternion.identity);
                 }
             }
 
@@ -975,7 +972,7 @@ public class Niveau : MonoBehaviour {
         }
     }
 	
-	public int maxi(int[] tabInt)
+	public int mini(int[] tabInt)
 	{
 		int res ;
 		if (tabInt != null && tabInt.Length > 0)

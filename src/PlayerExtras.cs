@@ -114,13 +114,13 @@ public class PlayerExtras : Photon.PunBehaviour {
             timeLastPetard = Time.realtimeSinceStartup;
             if (RetainedUserPicksScript.Instance.multiplayerGame)
             {
-                int id = PhotonNetwork.AllocateViewID();
-                GameObject.Find("PUNManager").GetComponent<PhotonView>().RPC("instanciePetard", PhotonTargets.All, new Vector3(transform.position.x, transform.position.y + 1.5f, transform.position.z), PhotonNetwork.player.NickName, id, transform.rotation);
+                int viewId = PhotonNetwork.AllocateViewID();
+                GameObject.Find("PUNManager").GetComponent<PhotonView>().RPC("instanciePetard", PhotonTargets.All, new Vector3(transform.position.x, transform.position.y + 1.5f, transform.position.z), PhotonNetwork.player.NickName, viewId, transform.rotation);
       
             }
             else
             {
-                GameObject go = Instantiate<GameObject>(petard, new Vector3(transform.position.x, transform.position.y + 1.5f, transform.position.z), transform.rotation);
+                Instantiate<GameObject>(petard, new Vector3(transform.position.x, transform.position.y + 1.5f, transform.position.z), transform.rotation);
             }
         }
     }
