@@ -20,7 +20,6 @@ public class NetworkPlayer : PunBehaviour
     private CharacterController _controller;
 
 	private float updateTime;
-	private MoveOnPath3 rb;
 	
     public GameObject titre;
     
@@ -56,11 +55,6 @@ public class NetworkPlayer : PunBehaviour
 	private float sp;
 	public bool jumpInMultiplayer;
 	public float dist;
-
-    private void Awake()
-    {
-        rb = GetComponent<MoveOnPath3>();
-    }
 
     void Start()
 	{
@@ -178,7 +172,7 @@ public class NetworkPlayer : PunBehaviour
 
 		    mop.isOtherNetworkPlayer = true;
 		    // A direction that differs from the received one turns this runner around.
-		    if ((isSensDirect && rb.sensDirect == false) || (isSensDirect == false && rb.sensDirect))
+		    if ((isSensDirect && mop.sensDirect == false) || (isSensDirect == false && mop.sensDirect))
 		    {
 			    pe.onDemiTour();
 		    }

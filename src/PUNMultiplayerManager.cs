@@ -182,16 +182,16 @@ public class PUNMultiplayerManager : PunBehaviour {
     private void CreatePlayer() {
         // Both custom properties must be set before the scene loads; a missing key makes the cast
         // throw.
-        var r = (int)PhotonNetwork.player.CustomProperties["spawn"];
+        var spawnIndex = (int)PhotonNetwork.player.CustomProperties["spawn"];
         playerNumber = (int)PhotonNetwork.player.CustomProperties["character"];
-        Transform spawn = GameObject.Find("Parametres").GetComponent<Niveau>().waypoints[r].targets[0];
+        Transform spawn = GameObject.Find("Parametres").GetComponent<Niveau>().waypoints[spawnIndex].targets[0];
         int indexPrefab = 0;
         // Riding prefabs are numbered after the running ones, e.g. with 4 characters riding
         // character 2 loads "Player6".
         if (Preferences.Instance.ridingMode) {
             indexPrefab = Preferences.Instance.nbCharacters;
         }
-        GameObject player = PhotonNetwork.Instantiate("Player" + (indexPrefab + playerNumber), spawn.position, spawn.rotation, 0);
+        PhotonNetwork.Instantiate("Player" + (indexPrefab + playerNumber), spawn.position, spawn.rotation, 0);
     }
 
     [PunRPC]
