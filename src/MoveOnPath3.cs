@@ -295,12 +295,11 @@ public class MoveOnPath3 : MonoBehaviour
             // 20-29 the second; indices 0-9 are not written here.
             t = (float)i / nbPointsEntreWaypoints;
             omt = 1 - t;
-            float omt2 = t * t;
-            float omt3 = t * t * t;
-            // Bernstein weights (1-t)^3, 3(1-t)^2 t, 3(1-t)t^2 and t^3. Here omt2 and omt3 hold t
-            // squared and t cubed.
-            pointsEntreWaypoints[nbPointsEntreWaypoints + i] = omt * omt * omt * P0 + 3f * omt * omt * t * P1 + 3f * omt * omt2 * P2 + omt3 * P3;
-            pointsEntreWaypoints[2 * nbPointsEntreWaypoints + i] = omt * omt * omt * P3 + 3f * omt * omt * t * P4 + 3f * omt * omt2 * P5 + omt3 * P6;
+            float t2 = t * t;
+            float t3 = t * t * t;
+            // Bernstein weights (1-t)^3, 3(1-t)^2 t, 3(1-t)t^2 and t^3.
+            pointsEntreWaypoints[nbPointsEntreWaypoints + i] = omt * omt * omt * P0 + 3f * omt * omt * t * P1 + 3f * omt * t2 * P2 + t3 * P3;
+            pointsEntreWaypoints[2 * nbPointsEntreWaypoints + i] = omt * omt * omt * P3 + 3f * omt * omt * t * P4 + 3f * omt * t2 * P5 + t3 * P6;
         }
 
     }
@@ -351,13 +350,7 @@ public class MoveOnPath3 : MonoBehaviour
 
         }
 
-        float returnValue;
-        float bestT;
         float dist, bestDist;
-
-        bestT = ti;
-
-        bestDist = GetDstToPath(bestT); //precedent t value
 
         // The search starts from the previous sample. A sample must be strictly closer to replace
         // it.
@@ -424,10 +417,8 @@ public class MoveOnPath3 : MonoBehaviour
         // Nearest sample plus projection gives curve time. di0 over the squared sample length is
         // the fraction along that 0.1 step. Example: i0 = 3 and halfway along gives 0.3 + 0.05 =
         // 0.35.
-        returnValue = i0 / (float)nbPointsEntreWaypoints +di0/ (nbPointsEntreWaypoints * vi0.sqrMagnitude);
-
-        // returnValue entre 0 et 1
-        return returnValue;
+        // valeur entre 0 et 1
+        return i0 / (float)nbPointsEntreWaypoints +di0/ (nbPointsEntreWaypoints * vi0.sqrMagnitude);
 
     }
 
@@ -436,18 +427,18 @@ public class MoveOnPath3 : MonoBehaviour
         if (t < 1f)
         {
             float omt = (1 - t );
-            float omt2 = t * t;
-            float omt3 = t * t * t;
-            return omt * omt * omt * P0 + 3f * omt * omt * t * P1 + 3f * omt * omt2 * P2 + omt3 * P3;
+            float t2 = t * t;
+            float t3 = t * t * t;
+            return omt * omt * omt * P0 + 3f * omt * omt * t * P1 + 3f * omt * t2 * P2 + t3 * P3;
         }
         else
         {
             // For t from 1 to 2, the same cubic runs on the second segment with u = t - 1, so the
             // curve stays continuous at t = 1.
             float omt = (2 - t);
-            float omt2 = t-1 , omt3 = (t-1)* (t - 1);
-            float omt4 = (t - 1) * (t - 1)* (t - 1);
-            return omt * omt * omt * P3 + 3f * omt * omt * omt2 * P4 + 3f * omt * omt3 * P5 + omt4 * P6;
+            float u = t-1 , u2 = (t-1)* (t - 1);
+            float u3 = (t - 1) * (t - 1)* (t - 1);
+            return omt * omt * omt * P3 + 3f * omt * omt * u * P4 + 3f * omt * u2 * P5 + u3 * P6;
         }
     }
 
@@ -575,15 +566,6 @@ public class MoveOnPath3 : MonoBehaviour
         }
         if(m_Animator)
 		{
-
-
-            Vector3 v = _controller.velocity;
-            v.y = 0;
-
-            if (_playerExtras.arrive)
-		{
-			    v = new Vector3(0, 0, 0);
-        }
 
 
             m_Animator.SetBool("Grounded", _controller.isGrounded);
@@ -744,23 +726,7 @@ public class MoveOnPath3 : MonoBehaviour
 	private void WheelTorque()
 	{
 
-        Vector3 v = new Vector3(0,1,0);
-        Vector3 f = transform.forward;
-        f.y = 0;
-        f.Normalize();
-
-        // (Prop2-Prop1)/(un temps)
-        Vector3 spinACC = 1 / (Time.deltaTime) * (splinePosition - oldSplinePosition) ;
-        spinACC.y = 0;
-
-
-        Vector3 rotACC = f * speed - spinACC ;
-        rotACC.y = 0;
-
-
         float wheelACC = 1f;
-
-        wheelACC = 1;
         float getFat = 1;
 
         if (!_controller.isGrounded)
