@@ -96,24 +96,20 @@ public class InfoJoueursRace : MonoBehaviour
         backgroundTexture = Texture2D.whiteTexture;
 
         // Create a GUIStyle and set the background texture
-        GUIStyle rectTextureRed = new GUIStyle
+        styleRectBlack = new GUIStyle
         {
             normal = { background = backgroundTexture }
         };
 
-        styleRectBlack = rectTextureRed;
-
-        GUIStyle rectGreenPoint = new GUIStyle
+        styleGreenPoint = new GUIStyle
         {
             normal = { background = vertTexture }
         };
-        styleGreenPoint = rectGreenPoint;
 
-        GUIStyle rectRedPoint = new GUIStyle
+        styleRedPoint = new GUIStyle
         {
             normal = { background = rougeTexture }
         };
-        styleRedPoint = rectRedPoint;
 
         classement.SetActive(false);
 
@@ -138,7 +134,7 @@ public class InfoJoueursRace : MonoBehaviour
         {
             // Energy is accumulated per physics step from power derived from speed; dividing by
             // 1000 turns the power-times-seconds product into the unit shown in the kcal field.
-            kcalTotal = kcalTotal + (float)Preferences.speedToPower((float)mop.speed) * Time.deltaTime / 1000.0f;
+            kcalTotal = kcalTotal + Preferences.speedToPower(mop.speed) * Time.deltaTime / 1000.0f;
         }
     }
 
@@ -147,14 +143,14 @@ public class InfoJoueursRace : MonoBehaviour
     /// Formats seconds as h:mm:ss with a leading space for positive and "-" for negative, so 3725.4
     /// gives " 1:02:05"; zero gives "0:00:00" with no sign column.
     /// </summary>
-    public static string retourneTemps(float f1)
+    public static string retourneTemps(float duree)
     {
-        string signe, hours, minutes, seconds, ms;
+        string signe, hours, minutes, seconds;
         try
         {
-            if (f1 != 0)
+            if (duree != 0)
             {
-                if (f1 > 0)
+                if (duree > 0)
                 {
                     signe = " ";
                 }
@@ -162,13 +158,11 @@ public class InfoJoueursRace : MonoBehaviour
                 {
                     signe = "-";
                 }
-                f1 = Mathf.Abs(f1);
-                hours = "" + Mathf.Floor(f1 / 3600);
-                minutes = "" + (Mathf.Floor((f1 - Mathf.Floor(f1 / 3600) * 3600) / 60));
+                duree = Mathf.Abs(duree);
+                hours = "" + Mathf.Floor(duree / 3600);
+                minutes = "" + (Mathf.Floor((duree - Mathf.Floor(duree / 3600) * 3600) / 60));
                 // Seconds are taken modulo 60 on the whole value, independent of the hour split.
-                seconds = "" + (Mathf.Floor(f1 - Mathf.Floor(f1 / 60) * 60));
-                ms = "" + Mathf.FloorToInt(100f * (f1 - Mathf.Floor(f1)));
-                ms = ms.PadLeft(2, '0');
+                seconds = "" + (Mathf.Floor(duree - Mathf.Floor(duree / 60) * 60));
             }
             else
             {
@@ -176,7 +170,6 @@ public class InfoJoueursRace : MonoBehaviour
                 hours = "0";
                 minutes = "0";
                 seconds = "0";
-                ms = "0";
             }
         }
         catch
@@ -185,28 +178,25 @@ public class InfoJoueursRace : MonoBehaviour
             hours = "0";
             minutes = "0";
             seconds = "0";
-            ms = "0";
         }
 
 
         bool minutesShort = minutes.Length < 2;
         bool secondsShort = seconds.Length < 2;
 
-        string answer = signe + hours + ":" + (minutesShort ? "0" : string.Empty) + minutes + ":"
+        return signe + hours + ":" + (minutesShort ? "0" : string.Empty) + minutes + ":"
                         + (secondsShort ? "0" : string.Empty) + seconds;
-
-        return answer;
     }
 
     // return time as string for hour, minute, second and millisecond with letters for results
-    public static string retourneTempsComplet(float f1)
+    public static string retourneTempsComplet(float duree)
     {
         string signe, hours, minutes, seconds, ms;
         try
         {
-            if (f1 != 0)
+            if (duree != 0)
             {
-                if (f1 > 0)
+                if (duree > 0)
                 {
                     signe = " ";
                 }
@@ -214,11 +204,11 @@ public class InfoJoueursRace : MonoBehaviour
                 {
                     signe = "-";
                 }
-                f1 = Mathf.Abs(f1);
-                hours = "" + Mathf.Floor(f1 / 3600);
-                minutes = "" + (Mathf.Floor((f1 - Mathf.Floor(f1 / 3600) * 3600) / 60));
-                seconds = "" + (Mathf.Floor(f1 - Mathf.Floor(f1 / 60) * 60));
-                ms = "" + Mathf.FloorToInt(100f * (f1 - Mathf.Floor(f1)));
+                duree = Mathf.Abs(duree);
+                hours = "" + Mathf.Floor(duree / 3600);
+                minutes = "" + (Mathf.Floor((duree - Mathf.Floor(duree / 3600) * 3600) / 60));
+                seconds = "" + (Mathf.Floor(duree - Mathf.Floor(duree / 60) * 60));
+                ms = "" + Mathf.FloorToInt(100f * (duree - Mathf.Floor(duree)));
                 ms = ms.PadLeft(2, '0');
             }
             else
@@ -243,10 +233,8 @@ public class InfoJoueursRace : MonoBehaviour
         bool minutesShort = minutes.Length < 2;
         bool secondsShort = seconds.Length < 2;
 
-        string answer = signe + hours + ":" + (minutesShort ? "0" : string.Empty) + minutes + ":"
+        return signe + hours + ":" + (minutesShort ? "0" : string.Empty) + minutes + ":"
                         + (secondsShort ? "0" : string.Empty) + seconds + "." + ms;
-
-        return answer;
     }
 
 
@@ -295,8 +283,8 @@ public class InfoJoueursRace : MonoBehaviour
                                 // Gap to this player as a time estimate: a rival at 90% of our
                                 // distance after 600 s shows 60 s; rivals ahead give a negative
                                 // value and a "-" sign.
-                                float f1 = (1f - _niveau.TableauJoueur[q].distanceParcourue / distanceMe) * _niveau.ftemps_course;
-                                temps = retourneTemps(f1);
+                                float ecartTemps = (1f - _niveau.TableauJoueur[q].distanceParcourue / distanceMe) * _niveau.ftemps_course;
+                                temps = retourneTemps(ecartTemps);
                             }
                             result += (j + 1) + " " + nom + " " + temps + "\n";
                         }
@@ -314,9 +302,9 @@ public class InfoJoueursRace : MonoBehaviour
     /// Places bubble numJoueur (1-based) along the bar between the start and end X; the ratio is
     /// clamped so laps beyond 1 stay at the end.
     /// </summary>
-    private void deplaceBulle(int numJoueur, float f1)
+    private void deplaceBulle(int numJoueur, float avancement)
     {
-        float ratio = f1;
+        float ratio = avancement;
         if (ratio > 1f)
         {
             ratio = 1f;
@@ -433,9 +421,9 @@ public class InfoJoueursRace : MonoBehaviour
         {
             // Endurance factor decays linearly with race minutes after two minutes and is clamped
             // between 0.8 * ke and 1; the percentage maps 0.72..1 onto 0..100.
-            float f1 = Mathf.Clamp(1 + (0.8f * ke - 1f) / 118f * (_niveau.ftemps_course / 60f - 2), 0.8f * ke, 1f);
+            float facteurEndurance = Mathf.Clamp(1 + (0.8f * ke - 1f) / 118f * (_niveau.ftemps_course / 60f - 2), 0.8f * ke, 1f);
 
-            float pourcentageEndurance = Mathf.Clamp((f1 - 0.71999997f) / 0.28f, 0f, 1f);
+            float pourcentageEndurance = Mathf.Clamp((facteurEndurance - 0.71999997f) / 0.28f, 0f, 1f);
             pourcentageEndurance = Mathf.Round(100 * pourcentageEndurance);
             _pileText.text = ((int)pourcentageEndurance).ToString() + " %";
             // Thresholds pick the battery sprite and colour: above 75 green, above 50 yellow,
@@ -623,7 +611,7 @@ public class InfoJoueursRace : MonoBehaviour
                 if (pente != null && mop != null)
                 {
                     // Slope from the path is halved and rounded for display.
-                    pente.text = Mathf.Round((float)mop.pente / 2.0f).ToString();
+                    pente.text = Mathf.Round(mop.pente / 2.0f).ToString();
                 }
 
             }
