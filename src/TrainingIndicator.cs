@@ -228,21 +228,21 @@ public class TrainingIndicator : MonoBehaviour
         switch (distanceEpreuve)
         {
             case "100":
-                return 2.71f;
+                return Preferences.TRAINING_INDICATOR_100;
             case "400":
-                return 1.66f;
+                return Preferences.TRAINING_INDICATOR_400;
             case "1000":
-                return 1.44f;
+                return Preferences.TRAINING_INDICATOR_1000;
             case "2000":
-                return 1.25f;
+                return Preferences.TRAINING_INDICATOR_2000;
             case "5000":
-                return 1.08f;
+                return Preferences.TRAINING_INDICATOR_5000;
             case "10000":
-                return 1.00f;
+                return Preferences.TRAINING_INDICATOR_10000;
             case "21097":
-                return 0.94f;
+                return Preferences.TRAINING_INDICATOR_21;
             case "42195":
-                return 0.81f;
+                return Preferences.TRAINING_INDICATOR_42;
         }
 
         return 1.44f;
@@ -278,7 +278,7 @@ public class TrainingIndicator : MonoBehaviour
         else
         {
             // Speed is truncated, not rounded, to one decimal, so 12.37 shows 12.3.
-            consignePourAffichage = ((float)Mathf.Floor(Preferences.powerToSpeed(consigneAAppliquer) * 10.0f)) / 10.0f;
+            consignePourAffichage = Mathf.Floor(Preferences.powerToSpeed(consigneAAppliquer) * 10.0f) / 10.0f;
             // A whole number such as "12" has no decimal part, so ".0" is added to keep a fixed
             // format.
             if (consignePourAffichage.ToString().Length < 3)
@@ -324,33 +324,33 @@ public class TrainingIndicator : MonoBehaviour
         {
             majConsigne(consigne, typeCapteur);
 
-            float consigne_rps = Preferences.speedToPower(_antStride.valeurSpeed);
+            float puissanceMesuree = Preferences.speedToPower(_antStride.valeurSpeed);
             // The ratio of measured power to target picks the colour band. For example, 270 W
             // against 250 W gives 1.08, which is orange.
-            float consigne_actuelle = consigne_rps / consigne;
+            float rapportConsigne = puissanceMesuree / consigne;
             // The bands are contiguous: below 0.85 blue, up to 0.95 green, up to 1.05 grey, up to
             // 1.15 orange, and 1.15 or above red.
-            if (consigne_actuelle < 0.85f)
+            if (rapportConsigne < 0.85f)
             {
                 fondPuissance.color = bleu;
             }
 
-            if (consigne_actuelle >= 0.85f && consigne_actuelle < 0.95f)
+            if (rapportConsigne >= 0.85f && rapportConsigne < 0.95f)
             {
                 fondPuissance.color = vert;
             }
 
-            if (consigne_actuelle >= 0.95f && consigne_actuelle < 1.05f)
+            if (rapportConsigne >= 0.95f && rapportConsigne < 1.05f)
             {
                 fondPuissance.color = gris;
             }
 
-            if (consigne_actuelle >= 1.05 && consigne_actuelle < 1.15f)
+            if (rapportConsigne >= 1.05 && rapportConsigne < 1.15f)
             {
                 fondPuissance.color = orange;
             }
 
-            if (consigne_actuelle >= 1.15f)
+            if (rapportConsigne >= 1.15f)
             {
                 fondPuissance.color = rouge;
             }

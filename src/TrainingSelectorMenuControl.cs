@@ -148,11 +148,9 @@ public class TrainingSelectorMenuControl : MonoBehaviour {
     /// </summary>
     public void selectAutomaticTraning() {
         int rand;
-        // Rotates the stored level: (last + 3) % 7 + 1 gives the next level and wraps 7 back to 1.
-        // For example last=3 gives 6%7+1=7, and last=7 gives 10%7+1=4? No: 10%7=3, +1=4. The
-        // mapping is not a plain +1 step. 1→5, 2→6, 3→7, 4→1, 5→2, 6→3, 7→4, so each call advances
-        // by 4 modulo 7. A stored value outside 1..7 still lands in 1..7 unless it is negative
-        // enough to make the remainder negative.
+        // Rotates the stored level: (last + 3) % 7 + 1 advances it by 4 modulo 7 (1→5, 2→6, 3→7,
+        // 4→1, 5→2, 6→3, 7→4). A stored value outside 1..7 still lands in 1..7 unless it is
+        // negative enough to make the remainder negative.
         int intens = (PlayerPrefs.GetInt("lastIntensityLevel", 1) + 3) % 7 + 1; // between 1 and 7
 
         // Stored so saveLastIntesity can persist this pick.
