@@ -363,9 +363,7 @@ public class NiveauGoogle : MonoBehaviour {
 		}
 
 		if (cloudData.Length >= 41) {
-			bool tempPlayerUpdated = false;
-			tempPlayerUpdated =  cloudData [40] == 1;
-			Preferences.Instance.playerUpdatedAndroid = tempPlayerUpdated;
+			Preferences.Instance.playerUpdatedAndroid = cloudData [40] == 1;
 			Debug.Log ("Android player already updated : " + Preferences.Instance.playerUpdatedAndroid.ToString());
 
 			byte[] bArray  = new byte[4];
@@ -525,9 +523,9 @@ public class NiveauGoogle : MonoBehaviour {
 
 				// on recopie les booléens
 				data [32] = Preferences.Instance.horseUnlocked == false ? (byte)0 : (byte)1;
-				data [33] = Preferences.Instance.bullUnlocked == false ? (byte)0 : (byte)1; ;
-				data [34] = Preferences.Instance.frogUnlocked == false ? (byte)0 : (byte)1; ;
-				data [35] = Preferences.Instance.pigUnlocked == false ? (byte)0 : (byte)1; ;
+				data [33] = Preferences.Instance.bullUnlocked == false ? (byte)0 : (byte)1;
+				data [34] = Preferences.Instance.frogUnlocked == false ? (byte)0 : (byte)1;
+				data [35] = Preferences.Instance.pigUnlocked == false ? (byte)0 : (byte)1;
 
 
 				// on recopie le nombre d'utilisateur créé sur Android
@@ -544,7 +542,7 @@ public class NiveauGoogle : MonoBehaviour {
 				}
 
 				// booléen
-				data [40] = Preferences.Instance.playerUpdatedAndroid == false ? (byte)0 : (byte)1; ;
+				data [40] = Preferences.Instance.playerUpdatedAndroid == false ? (byte)0 : (byte)1;
 
 				// validité pro  = 8 octets
 				bArray3 = BitConverter.GetBytes (Preferences.Instance.validitePRO);
@@ -665,7 +663,7 @@ public class NiveauGoogle : MonoBehaviour {
 		Debug.Log("Loading game progress from the cloud.");
 		mSaving = false;
 
-		((PlayGamesPlatform)Social.Active).SavedGame.OpenWithAutomaticConflictResolution("ArcadeRunningSavedGame",
+		((PlayGamesPlatform)Social.Active).SavedGame.OpenWithAutomaticConflictResolution(Preferences.SAVED_GAME,
 			DataSource.ReadNetworkOnly,
 			ConflictResolutionStrategy.UseLongestPlaytime,
 			SavedGameOpenedLoad);
@@ -676,7 +674,7 @@ public class NiveauGoogle : MonoBehaviour {
 		if (Preferences.Instance.googleConnected && Preferences.Instance.savedGameLoaded) {
 			Debug.Log ("Saving progress to the cloud...");
 			mSaving = true;
-			((PlayGamesPlatform)Social.Active).SavedGame.OpenWithAutomaticConflictResolution ("ArcadeRunningSavedGame",
+			((PlayGamesPlatform)Social.Active).SavedGame.OpenWithAutomaticConflictResolution (Preferences.SAVED_GAME,
 				DataSource.ReadNetworkOnly,
 				ConflictResolutionStrategy.UseLongestPlaytime,
 				SavedGameOpened);
